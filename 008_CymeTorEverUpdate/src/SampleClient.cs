@@ -1,0 +1,308 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Collections;
+
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using log4net;
+using log4net.Config;
+using WS=CymeTor.EverUpdate.Client.WebService;
+using Intern=CymeTor.EverUpdate.Client.Internal;
+
+namespace CymeTor.EverUpdate
+{
+	/// <summary>
+	/// Sample form that checks for, lists and performs updates.
+	/// </summary>
+	public class SampleClient : System.Windows.Forms.Form
+	{
+
+        /// <summary>
+        /// The logger is named after this class, so log4net settings can target it by type name.
+        /// </summary>
+        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.TextBox txtCompany;
+		private System.Windows.Forms.TextBox txtAppName;
+        private System.Windows.Forms.TextBox txtVersion;
+        private System.Windows.Forms.TextBox txtResult1;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Button button2;
+        private System.Windows.Forms.RichTextBox txtResult2;
+        CymeTor.EverUpdate.Client.Config config;
+        private System.Windows.Forms.Button btnDoUpdate;
+
+		/// <summary>
+		/// Required designer variable.
+		/// </summary>
+		private System.ComponentModel.Container components = null;
+
+		public SampleClient()
+		{
+			//
+			// Required for Windows Form Designer support
+			//
+			InitializeComponent();
+
+            // log4net - choose log4net config.  It's a file named EverUpdate.log4net.
+            FileInfo file = new FileInfo("EverUpdate.log4net");
+            DOMConfigurator.Configure(file);
+
+            if (log.IsDebugEnabled) { log.Debug("log4net initialized using EverUpdate.log4net");}
+
+
+            // Get config settings
+            config = Intern.ClientUtils.GetConfig();
+
+            // enumerate the items in the config list.
+            foreach (string key in config.Keys)
+            {
+                if ( log.IsDebugEnabled) { log.Debug(key + "=" + config[key].ToString());}
+            }
+
+            //Get the default Company & AppName from the config.
+            this.txtCompany.Text = (string)config["Company"];
+            this.txtAppName.Text = (string)config["Application"];
+
+		}
+
+		/// <summary>
+		/// Clean up any resources being used.
+		/// </summary>
+		protected override void Dispose( bool disposing )
+		{
+
+            if (log.IsDebugEnabled) { log.Debug("Disposing");}
+            if (log.IsDebugEnabled) { log.Debug("Save config settings");}
+            // Settings are saved before the disposing check, so they are written on every call to
+            // Dispose, including when disposing is false.
+            CymeTor.EverUpdate.Client.Internal.ClientUtils.SaveConfig(config);
+            if (log.IsDebugEnabled) { log.Debug("Done");}
+            
+            if( disposing )
+			{
+				if(components != null)
+				{
+					components.Dispose();
+				}
+			}
+			base.Dispose( disposing );
+		}
+
+		#region Windows Form Designer generated code
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(SampleClient));
+			this.txtCompany = new System.Windows.Forms.TextBox();
+            this.txtAppName = new System.Windows.Forms.TextBox();
+            this.button1 = new System.Windows.Forms.Button();
+            this.txtVersion = new System.Windows.Forms.TextBox();
+            this.txtResult1 = new System.Windows.Forms.TextBox();
+            this.label1 = new System.Windows.Forms.Label();
+            this.button2 = new System.Windows.Forms.Button();
+            this.txtResult2 = new System.Windows.Forms.RichTextBox();
+            this.btnDoUpdate = new System.Windows.Forms.Button();
+            this.SuspendLayout();
+            // 
+            // txtCompany
+            // 
+            this.txtCompany.Location = new System.Drawing.Point(16, 8);
+            this.txtCompany.Name = "txtCompany";
+            this.txtCompany.TabIndex = 0;
+            this.txtCompany.Text = "Example Company";
+            // 
+            // txtAppName
+            // 
+            this.txtAppName.Location = new System.Drawing.Point(16, 40);
+            this.txtAppName.Name = "txtAppName";
+            this.txtAppName.TabIndex = 1;
+            this.txtAppName.Text = "Test App";
+            // 
+            // button1
+            // 
+            this.button1.Location = new System.Drawing.Point(144, 16);
+            this.button1.Name = "button1";
+            this.button1.Size = new System.Drawing.Size(104, 23);
+            this.button1.TabIndex = 2;
+            this.button1.Text = "Check For Update";
+            this.button1.Click += new System.EventHandler(this.button1_Click);
+            // 
+            // txtVersion
+            // 
+            this.txtVersion.Location = new System.Drawing.Point(16, 72);
+            this.txtVersion.Name = "txtVersion";
+            this.txtVersion.TabIndex = 3;
+            this.txtVersion.Text = "1.0";
+            // 
+            // txtResult1
+            // 
+            this.txtResult1.Location = new System.Drawing.Point(176, 64);
+            this.txtResult1.Name = "txtResult1";
+            this.txtResult1.Size = new System.Drawing.Size(56, 20);
+            this.txtResult1.TabIndex = 4;
+            this.txtResult1.Text = "";
+            // 
+            // label1
+            // 
+            this.label1.Location = new System.Drawing.Point(136, 64);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(40, 23);
+            this.label1.TabIndex = 5;
+            this.label1.Text = "Result";
+            // 
+            // button2
+            // 
+            this.button2.Location = new System.Drawing.Point(16, 128);
+            this.button2.Name = "button2";
+            this.button2.Size = new System.Drawing.Size(96, 23);
+            this.button2.TabIndex = 6;
+            this.button2.Text = "Get Update List";
+            this.button2.Click += new System.EventHandler(this.button2_Click);
+            // 
+            // txtResult2
+            // 
+            this.txtResult2.Location = new System.Drawing.Point(16, 160);
+            this.txtResult2.Name = "txtResult2";
+            this.txtResult2.Size = new System.Drawing.Size(288, 120);
+            this.txtResult2.TabIndex = 11;
+            this.txtResult2.Text = "";
+            // 
+            // btnDoUpdate
+            // 
+            this.btnDoUpdate.Location = new System.Drawing.Point(16, 328);
+            this.btnDoUpdate.Name = "btnDoUpdate";
+            this.btnDoUpdate.Size = new System.Drawing.Size(144, 23);
+            this.btnDoUpdate.TabIndex = 12;
+            this.btnDoUpdate.Text = "Perform Update Process";
+            this.btnDoUpdate.Click += new System.EventHandler(this.btnDoUpdate_Click);
+            // 
+            // SampleClient
+            // 
+            this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+            this.ClientSize = new System.Drawing.Size(312, 373);
+            this.Controls.Add(this.btnDoUpdate);
+            this.Controls.Add(this.txtResult2);
+            this.Controls.Add(this.txtResult1);
+            this.Controls.Add(this.txtVersion);
+            this.Controls.Add(this.txtAppName);
+            this.Controls.Add(this.txtCompany);
+            this.Controls.Add(this.button2);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.button1);
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.Name = "SampleClient";
+            this.Text = "EverUpdate Sample Client";
+            this.Load += new System.EventHandler(this.TestClient_Load);
+            this.ResumeLayout(false);
+
+        }
+		#endregion
+
+		
+		/// <summary>
+		/// Windows Forms needs a single-threaded apartment for COM-based features such as dialogs
+		/// and the clipboard.
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new SampleClient());
+		}
+
+		private void button1_Click(object sender, System.EventArgs e)
+		{
+            // Disabled for the synchronous call and re-enabled after the catch, so the button
+            // comes back even when the check fails.
+            button1.Enabled = false;
+            try
+            {
+                Intern.IUpdateProxy um = new Intern.UpdateProxy(config);
+                bool isUpdateAvailable = um.IsUpdateAvailable(true,this.txtCompany.Text,this.txtAppName.Text,this.txtVersion.Text);
+                this.txtResult1.Text = isUpdateAvailable.ToString();
+                Console.WriteLine("IsUpdateAvailable:"+isUpdateAvailable);
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("An error occured during download: " + ex.Message, "Error", MessageBoxButtons.OK);
+            }
+            button1.Enabled = true;
+		}
+
+        private void TestClient_Load(object sender, System.EventArgs e)
+        {
+
+        }
+
+        private void button2_Click(object sender, System.EventArgs e)
+        {
+            button2.Enabled = false;
+            try
+            {
+                Intern.IUpdateProxy um = new Intern.UpdateProxy(config);
+                ArrayList al = um.GetUpdateList(true,this.txtCompany.Text, this.txtAppName.Text, this.txtVersion.Text);
+
+                // A null list means no updates. An empty non-null list leaves the box blank
+                // instead.
+                if (al != null)
+                {
+                    // sort the list.
+                    al.Sort();
+     
+                    // Cleared first so a repeat click does not append to the previous listing.
+                    this.txtResult2.Text = "";
+                    for (int i = 0; i < al.Count; i++)
+                    {
+                        String description = ((WS.Manifest)al[i]).Description;
+                        // For example, a manifest "P1" with description "Fix" and one item "a.dll"
+                        // adds "P1 : Fix\n  a.dll\n".
+                        this.txtResult2.Text = this.txtResult2.Text + ((WS.Manifest)al[i]).Name + " : " + description + "\n";
+                        if (log.IsDebugEnabled) { log.Debug("Update:" + description); }
+
+                        foreach(WS.ManifestItem mis in ((WS.Manifest)al[i]).ManifestItems)
+                        {
+                            this.txtResult2.Text = this.txtResult2.Text + "  " + mis.Name + "\n";
+                        }
+                    }
+
+
+
+                }
+                else
+                {
+                    this.txtResult2.Text = "NO UPDATES AVAILABLE";
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("An error occured during download: " + ex.Message, "Error", MessageBoxButtons.OK);
+            }
+            button2.Enabled = true;
+        }
+
+        private void btnDoUpdate_Click(object sender, System.EventArgs e)
+        {
+            try
+            {
+                CymeTor.EverUpdate.Client.Controller cc = new CymeTor.EverUpdate.Client.Controller(config);
+                cc.ExecuteUpdate();
+                
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("An error occured during download: " + ex.Message, "Error", MessageBoxButtons.OK);
+            }
+
+        }
+
+
+
+	}
+}
