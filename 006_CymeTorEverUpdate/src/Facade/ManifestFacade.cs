@@ -10,6 +10,8 @@ namespace CymeTor.EverUpdate.Facade
 
 	using CymeTor.EverUpdate.DAO;
 	using CymeTor.EverUpdate.DAO.Lightweights;
+	using Manifest = CymeTor.EverUpdate.DAO.Manifest;
+	using ManifestItem = CymeTor.EverUpdate.DAO.ManifestItem;
 
 	/// <summary>
 	/// Every public call on this facade runs inside a required transaction: it joins the caller's
