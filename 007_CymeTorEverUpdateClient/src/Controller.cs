@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using log4net;
 using CymeTor.EverUpdate.Client.Internal;
-using CymeTor.EverUpdate.Client.WebServices;
+using CymeTor.EverUpdate.Client.WebService;
 using System.ComponentModel;
 using System.Configuration;
 using Xheo.Licensing;

@@ -70,6 +70,52 @@ namespace CymeTor.EverUpdate.Client
 			FINISHED			= 10,
 		}
 		#endregion
+
+		/// <summary>
+		/// A step of the manifest processing, with the name and count of what it concerns
+		/// </summary>
+		public class ManifestEventArgs : EventArgs
+		{
+			public readonly ManifestEventType Type;
+			public readonly string Name;
+			public readonly int Count;
+
+			public ManifestEventArgs(ManifestEventType type) : this(type, null, 0)
+			{
+			}
+
+			public ManifestEventArgs(ManifestEventType type, string name, int count)
+			{
+				this.Type = type;
+				this.Name = name;
+				this.Count = count;
+			}
+		}
+
+		/// <summary>
+		/// A step of the update processing, with the name and count of what it concerns
+		/// </summary>
+		public class UpdateEventArgs : EventArgs
+		{
+			public readonly UpdateEventType Type;
+			public readonly string Name;
+			public readonly int Count;
+
+			public UpdateEventArgs(UpdateEventType type) : this(type, null, 0)
+			{
+			}
+
+			public UpdateEventArgs(UpdateEventType type, string name) : this(type, name, 0)
+			{
+			}
+
+			public UpdateEventArgs(UpdateEventType type, string name, int count)
+			{
+				this.Type = type;
+				this.Name = name;
+				this.Count = count;
+			}
+		}
 	}
 	#endregion
 }

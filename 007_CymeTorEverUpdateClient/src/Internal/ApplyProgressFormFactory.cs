@@ -5,7 +5,7 @@ namespace CymeTor.EverUpdate.Client.Internal
 	public class ApplyProgressFormFactory
 	{
 		public static CymeTor.EverUpdate.Client.UI.AbstractApplyProgressForm 
-            GetApplyProgressForm(CymeTor.EverUpdate.Client.Internal.Config config)
+            GetApplyProgressForm(CymeTor.EverUpdate.Client.Config config)
 		{
             // Both keys must be present. Otherwise the built-in reference form is used.
             if (config["ApplyProgressFormAssembly"]!=null && config["ApplyProgressFormClass"] !=null)

@@ -8,7 +8,7 @@ namespace CymeTor.EverUpdate.Client.Internal
 {
 	public class CheckForUpdatePromptFactory
 	{
-		public static CymeTor.EverUpdate.Client.UI.AbstractCheckForUpdatePrompt GetCheckForUpdatePrompt(CymeTor.EverUpdate.Client.Internal.Config config)
+		public static CymeTor.EverUpdate.Client.UI.AbstractCheckForUpdatePrompt GetCheckForUpdatePrompt(CymeTor.EverUpdate.Client.Config config)
 		{
             // A custom prompt needs both class and assembly. If either is missing, the reference
             // prompt is returned.

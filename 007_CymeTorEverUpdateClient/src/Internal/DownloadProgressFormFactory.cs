@@ -5,7 +5,7 @@ namespace CymeTor.EverUpdate.Client.Internal
 	public class DownloadProgressFormFactory
 	{
 		public static CymeTor.EverUpdate.Client.UI.AbstractDownloadProgressForm 
-            GetDownloadProgressForm(CymeTor.EverUpdate.Client.Internal.Config config)
+            GetDownloadProgressForm(CymeTor.EverUpdate.Client.Config config)
 		{
             // Falls back to the reference form unless both config keys are set.
             if(config["DownloadProgressFormClass"]!=null && config["DownloadProgressFormAssembly"]!=null)

@@ -10,7 +10,7 @@ namespace CymeTor.EverUpdate.Client.UI
 
 		private Config config;
 
-		public virtual System.Windows.Forms.DialogResult ShowCheckForUpdateDialog(Config config)
+		public virtual ResultCodes.Code ShowCheckForUpdateDialog(Config config)
 		{
 			// The config is kept on the form so a derived prompt can read it while the dialog is
 			// open.
@@ -18,7 +18,7 @@ namespace CymeTor.EverUpdate.Client.UI
 
 			// Modal: blocks until the user closes the form, and the caller acts on the returned
 			// result.
-			return( ShowDialog() );
+			return( ShowDialog() == DialogResult.OK ? ResultCodes.Code.DialogOK : ResultCodes.Code.DialogAbort );
 		}
 	}
 

@@ -15,14 +15,14 @@ namespace CymeTor.EverUpdate.Client.UI
 
 		private Manifest[] manifestList;
 
-		public virtual System.Windows.Forms.DialogResult ShowDownloadConfirmDialog( ref Manifest[] ManifestList )
+		public virtual ResultCodes.Code ShowDownloadConfirmDialog( ref Manifest[] ManifestList )
 		{
 			// Only the reference is kept; since the array is passed by ref, a derived prompt can
 			// replace it to change which packages go ahead.
 			manifestList = ManifestList;
 
 			// The caller should read ManifestList only after this modal call returns.
-			return ( ShowDialog() );
+			return ( ShowDialog() == DialogResult.OK ? ResultCodes.Code.DialogOK : ResultCodes.Code.DialogAbort );
 		}
 	}
 

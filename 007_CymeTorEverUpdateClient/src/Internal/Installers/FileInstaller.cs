@@ -88,7 +88,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             Config config = Config.Instance;
             // The destination is always resolved against the application's startup folder,
             // whatever the current directory is.
-            String destDir = Application.StartupPath.Replace('/','\\');
+            String destDir = System.Windows.Forms.Application.StartupPath.Replace('/','\\');
             // The decrypted update is expected in TempDir under its plain manifest file name. Any
             // target path is ignored here.
             String decryptedFileName = Path.Combine((String)config["TempDir"],manifestItem.FileName);

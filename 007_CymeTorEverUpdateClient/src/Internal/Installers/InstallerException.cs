@@ -9,7 +9,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
     /// <summary>
     /// InstallerException
     /// </summary>
-    public class InstallerException : CymeTor.Common.Exception.SystemException
+    public class InstallerException : CymeTor.Common.Exception.LoggedSystemException
     {
 	    /// <param name="message">
 	    /// Please see the Message property for a description.

@@ -45,7 +45,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                 if (updateHndlr != null)
                     updateHndlr.Invoke(this,new UpdateEventArgs(UpdateEventType.ITEMSTART,this.manifestItem.FileName));
 
-                String destDir = Application.StartupPath.Replace('/','\\');
+                String destDir = System.Windows.Forms.Application.StartupPath.Replace('/','\\');
                 String updateFileName =  manifestItem.FileName.Replace('/','\\');
                 String tempTargetPath =  PathUtils.ReplacePathTokens(manifestItem.TargetPath).Replace('/','\\');
                 String fileFullPath = Path.Combine(tempTargetPath,updateFileName);

@@ -5,7 +5,6 @@ using System.Configuration.Install;
 
 
 using CymeTor.EverUpdate.Client.Internal.Installers;
-using CymeTor.EverUpdate.Client.PatchUtility;
 
 namespace CymeTor.EverUpdate.Client.Internal.Installers
 {

@@ -285,9 +285,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             {
                 backupString = "CHANGE,";
                 backupString += key+",";
-                // For arrays ToString gives the type name, not the data, so array values are not
-                // restored faithfully.
-                backupString += val.ToString()+",";
+                // Arrays are recorded as their data: a multi-string joined by '\n', binary as hex.
+                backupString += (val is string[] ? String.Join("\n", (string[])val) : val is byte[] ? BitConverter.ToString((byte[])val).Replace("-", "") : val.ToString())+",";
                 if(val is System.Array)
                 {	// look at the datatype of the data itself to see if it's a part of a multistring or a binary.
                     System.Collections.IEnumerator e = ((Array)val).GetEnumerator();

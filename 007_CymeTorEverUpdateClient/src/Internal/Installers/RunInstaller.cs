@@ -1,6 +1,5 @@
 using System.Configuration.Install;
 using CymeTor.EverUpdate.Client.Internal.Installers;
-using CymeTor.EverUpdate.Client.PatchUtility;
 using CymeTor.EverUpdate.Client.WebService;
 
 namespace CymeTor.EverUpdate.Client.Internal.Installers

@@ -1,0 +1,27 @@
+using CymeTor.EverUpdate.Client;
+using CymeTor.EverUpdate.Client.Internal;
+using CymeTor.EverUpdate.Client.WebService;
+
+
+namespace CymeTor.EverUpdate.Client.UI
+{
+	/// <summary>
+	/// A form that follows the update processor's events while the manifests are applied.
+	/// </summary>
+	public abstract class AbstractApplyProgressForm : System.Windows.Forms.Form
+	{
+		private Manifest[] manifestList;
+
+		protected abstract void HandleProcessorUpdateEvent( object sender, UpdateEventArgs e );
+
+		public virtual void ShowApplyProgressForm( IUpdateProcessor processor, Manifest[] ManifestList )
+		{
+			processor.UpdateEvntHndlr += new UpdateEventHandler(this.HandleProcessorUpdateEvent);
+
+			manifestList = ManifestList;
+
+			this.Show();
+		}
+	}
+
+}
