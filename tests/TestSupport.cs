@@ -6,6 +6,7 @@ using Ojb.Net.Mapping.Metadata;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Tests.SoapClientsLast", "Tests")]
 
 namespace Tests
 {
@@ -32,6 +33,43 @@ namespace Tests
                     command.Parameters.AddWithValue("@p" + (i + 1), values[i]);
                 return command.ExecuteScalar();
             }
+        }
+    }
+}
+
+namespace Tests
+{
+    public static class TestQuery
+    {
+        public static System.Data.DataTable Rows(string sql, params object[] values)
+        {
+            using (SqliteConnection connection = new SqliteConnection("Data Source=tests.db"))
+            {
+                connection.Open();
+                SqliteCommand command = connection.CreateCommand();
+                command.CommandText = sql;
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + (i + 1), values[i]);
+                System.Data.DataTable table = new System.Data.DataTable();
+                using (var reader = command.ExecuteReader())
+                    table.Load(reader);
+                return table;
+            }
+        }
+    }
+}
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs the collection "Soap clients" last: under Mono the first SOAP client call swaps the
+    /// configuration system for the web one, and app settings read after it come back empty.
+    /// </summary>
+    public class SoapClientsLast : Xunit.ITestCollectionOrderer
+    {
+        public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> testCollections)
+        {
+            return System.Linq.Enumerable.OrderBy(testCollections, c => c.DisplayName == "Soap clients" ? 1 : 0);
         }
     }
 }

@@ -10,6 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The client's proxies against the update server stand-in on a free loopback port.</summary>
+    [Collection("Soap clients")]
     public class UpdateServiceTests : IDisposable
     {
         private readonly HttpListener server;
