@@ -331,7 +331,7 @@ namespace SampleUpdateDaemon
 			try
 			{
 				// Only a completed update writes LastUpdate; all other event types are ignored.
-				if(e.Type == UpdateEventType.CompleteUpdate)
+				if(e.Type == UpdateEventType.FINISHED)
 				{
 					RegistryKey local = Registry.LocalMachine;
 					RegistryKey udKey = local.OpenSubKey(updateDaemonRegKey, true);
