@@ -104,6 +104,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                 // A repeated original path throws here.
                 entries.Add(keyVals[0],keyVals[1]);
             }
+            isLoaded=true;
 
         }
 

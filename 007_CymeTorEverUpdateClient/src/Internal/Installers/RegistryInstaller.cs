@@ -206,8 +206,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                     || regHive.Equals("HKEY_USERS"))
 				{
 					int keyLen = valIx - hiveIx;
-					// The substring keeps the leading '\'. For the example above it is "\Soft".
-					string regSubKeyPath = regPath.Substring(hiveIx,keyLen);
+					// The substring drops the '\' after the hive. For the example above it is "Soft".
+					string regSubKeyPath = regPath.Substring(hiveIx+1,keyLen-1);
 					
 					RegistryKey rk = null;
                     if(regHive.Equals("HKCR")  || regHive.Equals("HKEY_CLASSES_ROOT"))
