@@ -7,7 +7,9 @@ using CymeTor.EverUpdate.Client;
 using CymeTor.EverUpdate.Client.Internal;
 using CymeTor.EverUpdate.Client.Internal.Installers;
 using CymeTor.EverUpdate.Client.WebService;
+using CymeTor.EverUpdate.Client.ReferenceUI;
 using Microsoft.Win32;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Tests
@@ -223,6 +225,51 @@ namespace Tests
             Manifest[] list = { m("2.0", "3.0"), m("1.0", "2.0") };
             Array.Sort(list);
             Assert.Equal("1.0", list[0].Version);
+        }
+
+        [Fact]
+        public void TheProgressFormsFollowTheirProcessorsEvents()
+        {
+            FetchStub fetch = new FetchStub();
+            DownloadProgressForm download = new DownloadProgressForm();
+            download.ShowDownloadProgressForm(fetch, new Manifest[0]);
+            fetch.OnManifestEvent(new ManifestEventArgs(ManifestEventType.MANIFESTSTART, "Patch", 2));
+            fetch.OnManifestEvent(new ManifestEventArgs(ManifestEventType.FETCHITEMPAYLOADEND));
+            Assert.Equal(2, download.Bar.Maximum);
+            Assert.Equal(1, download.Bar.Value);
+            Assert.StartsWith("FETCHITEMPAYLOADEND", download.Status.Text);
+            download.Close();
+
+            ApplyStub apply = new ApplyStub();
+            ApplyProgressForm progress = new ApplyProgressForm();
+            progress.ShowApplyProgressForm(apply, new Manifest[0]);
+            apply.OnUpdate(new UpdateEventArgs(UpdateEventType.MANIFESTSTART, "Patch", 3));
+            apply.OnUpdate(new UpdateEventArgs(UpdateEventType.ITEMEND, "a.dll"));
+            Assert.Equal(3, progress.Bar.Maximum);
+            Assert.Equal(1, progress.Bar.Value);
+            Assert.Equal("ITEMEND a.dll", progress.Status.Text);
+            progress.Close();
+        }
+
+        private static T Answer<T>(T prompt, bool accept) where T : Form
+        {
+            prompt.Shown += delegate { ((Button)(accept ? prompt.AcceptButton : prompt.CancelButton)).PerformClick(); };
+            return prompt;
+        }
+
+        [Fact]
+        public void ThePromptsGiveAcceptOrCancel()
+        {
+            Assert.Equal(ResultCodes.Code.DialogOK, Answer(new CheckForUpdatePrompt(), true).ShowCheckForUpdateDialog(null));
+            Assert.Equal(ResultCodes.Code.DialogAbort, Answer(new CheckForUpdatePrompt(), false).ShowCheckForUpdateDialog(null));
+
+            Manifest[] list = { new Manifest { Name = "Patch 1.1", ManifestItems = new[] { new ManifestItem { Name = "readme" } } } };
+            DownloadPrompt download = Answer(new DownloadPrompt(), false);
+            Assert.Equal(ResultCodes.Code.DialogAbort, download.ShowDownloadConfirmDialog(ref list));
+            Assert.Contains("Patch 1.1", download.Controls["message"].Text);
+            Assert.Contains("readme", download.Controls["message"].Text);
+
+            Assert.Equal(ResultCodes.Code.DialogOK, Answer(new ApplyPrompt(), true).ShowApplyConfirmDialog(list));
         }
     }
 }

@@ -1,0 +1,92 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The three programs, up to the licence check that ends them.</summary>
+    public class ProgramTests
+    {
+        private const string HistoryKey = @"SOFTWARE\CymeTor\EverUpdate";
+
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        /// <summary>Closes a Form1 without its save prompt.</summary>
+        private static void Close(ConfigManager.Form1 form)
+        {
+            typeof(ConfigManager.Form1).GetField("needsToBeSaved", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, false);
+            form.Dispose();
+        }
+
+        [Fact]
+        public void NewGivesTheGridTheDefaultKeys()
+        {
+            ConfigManager.Form1 form = new ConfigManager.Form1();
+            Field<MenuItem>(form, "menuItemNew").PerformClick();
+            DataView view = (DataView)Field<DataGrid>(form, "dataGrid1").DataSource;
+            Assert.Equal(24, view.Count);
+            Assert.Equal("http://localhost/EverUpdateWebService/EverUpdate.asmx", view[view.Find("EUService.Update")]["Value"]);
+            Assert.True(Field<bool>(form, "needsToBeSaved"));
+
+            Exception save = Record.Exception(() => Field<MenuItem>(form, "menuItemSave").PerformClick());
+            ClientLibraryTests.AssertLicenceRefused(save);
+            Close(form);
+        }
+
+        [Fact]
+        public void ARecentFileMovesToTheTopAndItsLoadEndsAtTheLicence()
+        {
+            string a = @"test-files\a.exl", b = @"test-files\b.exl";
+            File.WriteAllText(a, "");
+            File.WriteAllText(b, "");
+            Registry.LocalMachine.CreateSubKey(HistoryKey).SetValue("FileHistory", new[] { a, b });
+
+            ConfigManager.Form1 form = new ConfigManager.Form1();
+            MenuItem file = Field<MenuItem>(form, "menuItemFile");
+            Assert.Equal(b, file.MenuItems[7].Text);
+            file.MenuItems[7].PerformClick();
+
+            Assert.Equal(new[] { b, a }, (string[])Registry.LocalMachine.OpenSubKey(HistoryKey).GetValue("FileHistory"));
+            Assert.Equal(b, file.MenuItems[6].Text);
+            string message = Field<Label>(form, "lblMsg").Text;
+            Assert.StartsWith("Error opening file: The type initializer for 'CymeTor.EverUpdate.Client.Config' threw an exception", message);
+            Close(form);
+        }
+
+        [Fact]
+        public void SampleClientAndDaemonEndAtTheLicence()
+        {
+            Assert.True(File.Exists("config.exl"));
+            ClientLibraryTests.AssertLicenceRefused(Record.Exception(() => new CymeTor.EverUpdate.SampleClient()));
+            ClientLibraryTests.AssertLicenceRefused(Record.Exception(() => new SampleUpdateDaemon.UpdateDaemonApplicationContext()));
+        }
+
+        [Fact]
+        public void TheSampleSettingsAreInTheFormSaveConfigWrites()
+        {
+            using (Stream stream = File.OpenRead("config.exl"))
+            {
+                var entries = (System.Collections.DictionaryEntry[])new System.Xml.Serialization.XmlSerializer(typeof(System.Collections.DictionaryEntry[])).Deserialize(stream);
+                Assert.Contains(entries, e => (string)e.Key == "EUService.Update" && ((string)e.Value).EndsWith("/EverUpdateWebService/EverUpdate.asmx"));
+                Assert.Equal(24, entries.Length);
+            }
+        }
+
+        [Fact]
+        public void TheDaemonsConsoleOpensAndCloses()
+        {
+            Form console = new SampleUpdateDaemon.Console();
+            console.Show();
+            Assert.True(console.Visible);
+            console.Close();
+            Assert.True(console.IsDisposed);
+        }
+    }
+}
