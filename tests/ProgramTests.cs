@@ -44,6 +44,7 @@ namespace Tests
         public void ARecentFileMovesToTheTopAndItsLoadEndsAtTheLicence()
         {
             string a = @"test-files\a.exl", b = @"test-files\b.exl";
+            Directory.CreateDirectory("test-files");
             File.WriteAllText(a, "");
             File.WriteAllText(b, "");
             Registry.LocalMachine.CreateSubKey(HistoryKey).SetValue("FileHistory", new[] { a, b });
