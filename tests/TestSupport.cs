@@ -24,6 +24,12 @@ namespace Tests
 
         public static object Execute(string sql, params object[] values)
         {
+            return Run(sql, values, command => command.ExecuteScalar());
+        }
+
+        /// <summary>Runs the SQL with its values as @p1, @p2, ... on the test database.</summary>
+        public static T Run<T>(string sql, object[] values, Func<SqliteCommand, T> run)
+        {
             using (SqliteConnection connection = new SqliteConnection("Data Source=tests.db"))
             {
                 connection.Open();
@@ -31,7 +37,7 @@ namespace Tests
                 command.CommandText = sql;
                 for (int i = 0; i < values.Length; i++)
                     command.Parameters.AddWithValue("@p" + (i + 1), values[i]);
-                return command.ExecuteScalar();
+                return run(command);
             }
         }
     }
@@ -43,18 +49,13 @@ namespace Tests
     {
         public static System.Data.DataTable Rows(string sql, params object[] values)
         {
-            using (SqliteConnection connection = new SqliteConnection("Data Source=tests.db"))
+            return TestDatabase.Run(sql, values, command =>
             {
-                connection.Open();
-                SqliteCommand command = connection.CreateCommand();
-                command.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
-                    command.Parameters.AddWithValue("@p" + (i + 1), values[i]);
                 System.Data.DataTable table = new System.Data.DataTable();
                 using (var reader = command.ExecuteReader())
                     table.Load(reader);
                 return table;
-            }
+            });
         }
     }
 }

@@ -310,7 +310,7 @@ namespace SampleUpdateDaemon
 			try
 			{
 				controller = new Controller(config);
-				// Subscribed before ExecuteUpdate so that CompleteUpdate events raised during the
+				// Subscribed before ExecuteUpdate so that FINISHED events raised during the
 				// run are recorded.
 				controller.UpdateProcessor.UpdateEvntHndlr += new UpdateEventHandler(updateProcessor_UpdateEvntHndlr);
 				controller.ExecuteUpdate();

@@ -34,44 +34,39 @@ namespace Ojb.Net.Facade.NullableTypes
         public ulong ToUInt64(IFormatProvider provider) { return Convert.ToUInt64(BoxedValue, provider); }
     }
 
+    /// <summary>A value of T, or null where the nullable itself is null.</summary>
     [Serializable]
-    public class NullableDateTime : NullableBase
+    public abstract class NullableValue<T> : NullableBase
     {
-        private readonly DateTime value;
+        private readonly T value;
 
-        public NullableDateTime(DateTime value) { this.value = value; }
+        protected NullableValue(T value) { this.value = value; }
 
-        public DateTime Value { get { return value; } }
+        public T Value { get { return value; } }
 
         public override object BoxedValue { get { return value; } }
+    }
+
+    [Serializable]
+    public class NullableDateTime : NullableValue<DateTime>
+    {
+        public NullableDateTime(DateTime value) : base(value) { }
 
         public static implicit operator NullableDateTime(DateTime value) { return new NullableDateTime(value); }
     }
 
     [Serializable]
-    public class NullableInt32 : NullableBase
+    public class NullableInt32 : NullableValue<int>
     {
-        private readonly int value;
-
-        public NullableInt32(int value) { this.value = value; }
-
-        public int Value { get { return value; } }
-
-        public override object BoxedValue { get { return value; } }
+        public NullableInt32(int value) : base(value) { }
 
         public static implicit operator NullableInt32(int value) { return new NullableInt32(value); }
     }
 
     [Serializable]
-    public class NullableInt64 : NullableBase
+    public class NullableInt64 : NullableValue<long>
     {
-        private readonly long value;
-
-        public NullableInt64(long value) { this.value = value; }
-
-        public long Value { get { return value; } }
-
-        public override object BoxedValue { get { return value; } }
+        public NullableInt64(long value) : base(value) { }
 
         public static implicit operator NullableInt64(long value) { return new NullableInt64(value); }
     }
