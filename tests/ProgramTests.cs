@@ -65,7 +65,11 @@ namespace Tests
         public void SampleClientAndDaemonEndAtTheLicence()
         {
             Assert.True(File.Exists("config.exl"));
-            ClientLibraryTests.AssertLicenceRefused(Record.Exception(() => new CymeTor.EverUpdate.SampleClient()));
+            // Its constructor runs on an object whose finalizer is suppressed: the finalizer's
+            // Dispose would save a settings space that was never loaded.
+            object client = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CymeTor.EverUpdate.SampleClient));
+            GC.SuppressFinalize(client);
+            ClientLibraryTests.AssertLicenceRefused(Record.Exception(() => typeof(CymeTor.EverUpdate.SampleClient).GetConstructor(Type.EmptyTypes).Invoke(client, null)));
             ClientLibraryTests.AssertLicenceRefused(Record.Exception(() => new SampleUpdateDaemon.UpdateDaemonApplicationContext()));
         }
 
