@@ -35,12 +35,12 @@ namespace CymeTor.EverUpdate.Client.Internal
 		}
 
 		/// <summary>
-		/// The manifests, or null when there are none.
+		/// The manifests, or null when there are none; the caller needs the list itself, so it is
+		/// always waited for.
 		/// </summary>
 		public ArrayList GetUpdateList(bool block, string vendor, string app, string version)
 		{
-			object[] manifests = block ? service.GetUpdateList(vendor, app, version)
-				: service.EndGetUpdateList(service.BeginGetUpdateList(vendor, app, version, null, null));
+			object[] manifests = service.GetUpdateList(vendor, app, version);
 			return (manifests == null || manifests.Length == 0) ? null : new ArrayList(manifests);
 		}
 	}

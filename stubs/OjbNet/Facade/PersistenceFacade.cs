@@ -38,6 +38,12 @@ namespace Ojb.Net.Facade.Persist
                 command.ExecuteNonQuery();
         }
 
+        /// <summary>Deletes the object's link rows of an m:n collection.</summary>
+        private static void DeleteLinks(Broker broker, SqlGenerator generator, CollectionDescriptor collection, EditableObject obj)
+        {
+            Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), null, null), obj.PrimaryKey);
+        }
+
         private static void Store(Broker broker, EditableObject obj, Hashtable visited)
         {
             if (visited.Contains(obj))
@@ -50,7 +56,7 @@ namespace Ojb.Net.Facade.Persist
             {
                 foreach (CollectionDescriptor collection in cd.CollectionDescriptors)
                     if (collection.IsMtoN)
-                        Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), null, null), obj.PrimaryKey);
+                        DeleteLinks(broker, generator, collection, obj);
                 Execute(broker, generator.GetPreparedDeleteStatement(obj.GetType()), obj.PrimaryKey);
                 ObjectCacheFactory.ObjectCache.Remove(Broker.CacheKey(cd, obj.PrimaryKey[0]));
                 return;
@@ -93,7 +99,7 @@ namespace Ojb.Net.Facade.Persist
                     continue;
                 if (collection.IsMtoN)
                 {
-                    Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), null, null), obj.PrimaryKey);
+                    DeleteLinks(broker, generator, collection, obj);
                     foreach (EditableObject item in items)
                     {
                         if (collection.CascadeStore || item.PrimaryKey == null)

@@ -94,16 +94,8 @@ namespace Ojb.Net.Facade.Persist
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute
     {
-        private TransactionOption option;
-
         public TransactionAttribute(TransactionOption option)
         {
-            this.option = option;
-        }
-
-        public TransactionOption Value
-        {
-            get { return option; }
         }
     }
 }
