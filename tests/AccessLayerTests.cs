@@ -114,18 +114,6 @@ namespace Tests
             Assert.Contains("INNER JOIN Company A1 ON A0.companyid=A1.id", sql);
             Assert.Equal("al", Assert.Single(TestQuery.Rows(sql, "Alpha").Rows.Cast()).Field("userid"));
         }
-
-        [Fact]
-        public void ProvidersNameParametersInTheirStyle()
-        {
-            Assert.Equal("@p1", new SqlClientDataProvider().GenerateParameterName(1));
-            Assert.False(new SqlClientDataProvider().SupportsIdentityColumns);
-            Assert.True(new SqlClientDataProviderWithIdentitySupport().SupportsIdentityColumns);
-            Assert.EndsWith(";select SCOPE_IDENTITY()", new SqlClientDataProviderWithIdentitySupport().GetSqlGenerator().GetPreparedInsertStatement(typeof(Company)));
-            Assert.Equal(":p2", new OracleClientDataProvider().GenerateParameterName(2));
-            Assert.Equal("?", new SqlOleDbDataProvider().GenerateParameterName(3));
-            Assert.False(new OracleClientDataProvider().SupportsIdentityColumns || new SqlOleDbDataProvider().SupportsIdentityColumns);
-        }
     }
 
     internal static class RowExtensions

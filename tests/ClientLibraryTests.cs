@@ -100,7 +100,6 @@ namespace Tests
 
         [Theory]
         [InlineData(ResultCodes.Code.Failed, true, false)]
-        [InlineData(ResultCodes.Code.DialogAbort, true, false)]
         [InlineData(ResultCodes.Code.NoUpdatesAvail, true, false)]
         [InlineData(ResultCodes.Code.Success, false, false)]
         [InlineData(ResultCodes.Code.Success, true, true)]

@@ -39,6 +39,23 @@ namespace Tests
             Assert.Equal("update payload", new Encryption(provider).Decrypt(secret, "a key of some length"));
         }
 
+        [Theory]
+        [InlineData(Encryption.Provider.RC2, "0123456789")]
+        [InlineData(Encryption.Provider.RIJNDAEL, "0123456789abcdef0123456789abcdef")]
+        public void EveryCharacterOfALegalSizeKeyCounts(Encryption.Provider provider, string key)
+        {
+            string secret = new Encryption(provider).Encrypt("update payload", key);
+            string decrypted = null;
+            try
+            {
+                decrypted = new Encryption(provider).Decrypt(secret, key.Substring(0, key.Length - 1) + "!");
+            }
+            catch (System.Security.Cryptography.CryptographicException)
+            {
+            }
+            Assert.NotEqual("update payload", decrypted);
+        }
+
         [Fact]
         public void PasswordDerivedKeysDependOnPasswordAndSalt()
         {
@@ -61,6 +78,13 @@ namespace Tests
         {
             Assert.Equal(new[] { "a", "b", "c" }, Helpers.convertStringToStringArray(" a,b,c ", ',', true, false));
             Assert.Equal(new[] { "a", ",b", ",c" }, Helpers.convertStringToStringArray("a,b,c", ',', false, true));
+        }
+
+        [Fact]
+        public void HelpersReadTheNumbersTheStringsHold()
+        {
+            Assert.Equal(new[] { 1, 2, 3 }, Helpers.convertStringToIntArray(" 1,2,3 ", ',', true));
+            Assert.Equal(new[] { 40, -5 }, Helpers.convertStringArrayToIntArray(new[] { "40", "-5" }));
         }
 
         [Fact]

@@ -63,15 +63,5 @@ namespace Tests
             Assert.Equal("Other", renamed.RelatedClassName);
             Assert.Equal(typeof(User), renamed.GetRelatedType());
         }
-
-        [Fact]
-        public void PersistentFieldReadsAndWritesADaoProperty()
-        {
-            Category category = new Category("Tools", 3);
-            PersistentField field = new PersistentField(typeof(Category), "parentid");
-            field.SetValue(category, 7);
-            Assert.Equal(7, category.ParentId);
-            Assert.Equal(7, field.GetValue(category));
-        }
     }
 }

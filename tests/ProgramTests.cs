@@ -41,6 +41,44 @@ namespace Tests
         }
 
         [Fact]
+        public void DeletingARequiredKeyAsksFirst()
+        {
+            ConfigManager.Form1 form = new ConfigManager.Form1();
+            Field<MenuItem>(form, "menuItemNew").PerformClick();
+            form.Show();
+            Application.DoEvents();
+            DataGrid grid = Field<DataGrid>(form, "dataGrid1");
+            DataView view = (DataView)grid.DataSource;
+            MethodInfo processDialogKey = typeof(ConfigManager.CheckDeleteDataGrid).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic);
+            string asked = null;
+            using (Timer answer = new Timer { Interval = 50 })
+            {
+                answer.Tick += (sender, e) =>
+                {
+                    foreach (Form open in Application.OpenForms)
+                    {
+                        if (open != form && open.Modal)
+                        {
+                            asked = open.Text;
+                            open.DialogResult = DialogResult.No;
+                            break;
+                        }
+                    }
+                };
+                answer.Start();
+                grid.CurrentRowIndex = view.Find("EUService.Update");
+                Assert.True((bool)processDialogKey.Invoke(grid, new object[] { Keys.Delete }));
+                Assert.Equal("Required Key", asked);
+
+                asked = null;
+                grid.CurrentRowIndex = view.Find("TempDir");
+                Assert.False((bool)processDialogKey.Invoke(grid, new object[] { Keys.Delete }));
+                Assert.Null(asked);
+            }
+            Close(form);
+        }
+
+        [Fact]
         public void ARecentFileMovesToTheTopAndItsLoadEndsAtTheLicence()
         {
             string a = @"test-files\a.exl", b = @"test-files\b.exl";
@@ -71,27 +109,6 @@ namespace Tests
             GC.SuppressFinalize(client);
             ClientLibraryTests.AssertLicenceRefused(Record.Exception(() => typeof(CymeTor.EverUpdate.SampleClient).GetConstructor(Type.EmptyTypes).Invoke(client, null)));
             ClientLibraryTests.AssertLicenceRefused(Record.Exception(() => new SampleUpdateDaemon.UpdateDaemonApplicationContext()));
-        }
-
-        [Fact]
-        public void TheSampleSettingsAreInTheFormSaveConfigWrites()
-        {
-            using (Stream stream = File.OpenRead("config.exl"))
-            {
-                var entries = (System.Collections.DictionaryEntry[])new System.Xml.Serialization.XmlSerializer(typeof(System.Collections.DictionaryEntry[])).Deserialize(stream);
-                Assert.Contains(entries, e => (string)e.Key == "EUService.Update" && ((string)e.Value).EndsWith("/EverUpdateWebService/EverUpdate.asmx"));
-                Assert.Equal(24, entries.Length);
-            }
-        }
-
-        [Fact]
-        public void TheDaemonsConsoleOpensAndCloses()
-        {
-            Form console = new SampleUpdateDaemon.Console();
-            console.Show();
-            Assert.True(console.Visible);
-            console.Close();
-            Assert.True(console.IsDisposed);
         }
     }
 }

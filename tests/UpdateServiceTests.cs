@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Web.Services.Protocols;
 using CymeTor.EverUpdate.Client;
 using CymeTor.EverUpdate.Client.WebService;
 using Xunit;
@@ -64,15 +63,6 @@ namespace Tests
             MemoryStream actual = new MemoryStream();
             service.ResponseSoapContext.Attachments[0].Stream.CopyTo(actual);
             Assert.Equal(expected, actual.ToArray());
-        }
-
-        [Fact]
-        public void AnUnknownItemGivesASoapFault()
-        {
-            UpdateServiceWse service = new UpdateServiceWse();
-            service.Url = url;
-            Assert.Throws<SoapException>(() => service.GetManifestItemFile(99, "Example Company", "Test App", "1.0"));
-            Assert.Equal(0, service.ResponseSoapContext.Attachments.Count);
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace ConfigManager
 				myDataRowView = myDataView[this.CurrentRowIndex];
 				string myKey = (string) myDataRowView.Row[0];
 
-				if (myKey == "EverUpdateService.Update" ||
+				if (myKey == "EUService.Update" ||
 					myKey == "Company" ||
 					myKey == "Application" ||
 					myKey == "Version" ||

@@ -362,7 +362,7 @@ namespace ConfigManager
 			cfg.Add("EUService.ProxyPassword", "{proxy password}");
 			cfg.Add("Company", "CymeTor");
 			cfg.Add("Application", "My Application");
-			cfg.Add("Version", "true");
+			cfg.Add("Version", "1.0");
 			cfg.Add("PromptBeforeCheckForUpdate", "true");
 			cfg.Add("PromptBeforeDownload", "true");
 			cfg.Add("DownloadPromptFormAssembly", "CymeTor.EverUpdate.ClientLibrary");
@@ -518,15 +518,14 @@ namespace ConfigManager
 			{
 				CymeTor.EverUpdate.Client.Internal.ClientUtils.SaveConfig(cfg, this.filename);
 				this.addFileHistory(this.filename);
+				this.needsToBeSaved = false;
 			}
 			else 
 			{
-				// Save As is used for an unnamed config; if that dialog is cancelled, filename
-				// stays empty and an empty entry is added to the history.
+				// Save As is used for an unnamed config; it adds the history entry and clears
+				// the mark only when the dialog saves.
 				this.menuItemSaveAs_Click(sender, e);
-				this.addFileHistory(this.filename);
 			}
-			this.needsToBeSaved = false;
 		}
 
 		private void menuItemSaveAs_Click(object sender, System.EventArgs e)
@@ -572,8 +571,8 @@ namespace ConfigManager
 
 				// add to file history
 				this.addFileHistory(this.filename);
+				this.needsToBeSaved = false;
 			}
-			this.needsToBeSaved = false;
 		}
 
 		private CymeTor.EverUpdate.Client.Config MakeConfigFromGrid() 

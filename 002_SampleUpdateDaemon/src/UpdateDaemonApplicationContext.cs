@@ -82,8 +82,8 @@ namespace SampleUpdateDaemon
 		/// </summary>
 		public UpdateDaemonApplicationContext()
 		{
-			// Fallback for when the registry holds no usable LastChecked value.
-			lastCheckDate = DateTime.Now;	// default
+			// Fallback for when the registry holds no usable LastChecked value: never checked.
+			lastCheckDate = DateTime.MinValue;	// default
 			// Initialize UpdateDaemon to keep running the program till Exit command is issued
 			InitializeContext();
 
@@ -105,7 +105,7 @@ namespace SampleUpdateDaemon
 			{
 				TimerCallback callback = new TimerCallback(TimerTick);
 				// Elapsed milliseconds since the last stored check. With no parsable stored value,
-				// lastCheckDate keeps its constructor default, so this is only the startup time.
+				// lastCheckDate keeps its constructor default, so the first check comes at once.
 				long timeSinceLastChecked = (DateTime.Now.Ticks - lastCheckDate.Ticks) / TimeSpan.TicksPerMillisecond;
 				// if more than 24 hours has passed, check immediately
 				long dueTime = 1000;	// default

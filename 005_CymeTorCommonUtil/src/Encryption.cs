@@ -68,7 +68,7 @@ namespace CymeTor.Common.Util
 			{
 				int moveSize = algo.LegalKeySizes[0].MinSize;
 				int keySize = Key.Length * 8;
-                if (algo.LegalBlockSizes[0].SkipSize > 0 )
+                if (algo.LegalKeySizes[0].SkipSize > 0 )
                 {
 	                while (keySize > moveSize && moveSize + algo.LegalKeySizes[0].SkipSize <= algo.LegalKeySizes[0].MaxSize)
 					{ 
@@ -81,7 +81,7 @@ namespace CymeTor.Common.Util
 				}
 				else if (keySize > algo.LegalKeySizes[0].MinSize)
 				{
-					sTemp = Key.Substring (0, algo.LegalKeySizes[0].MinSize / 8);
+					sTemp = Key.PadRight(moveSize / 8, ' ');
 				}
 				else
 				{

@@ -112,14 +112,14 @@ namespace CymeTor.Common.Util
 
 		public static int[] convertStringToIntArray( String stringValue, char delimiter, bool stripWhitespace )
 		{
-			String[] stringArray = convertStringToStringArray( stringValue, delimiter, stripWhitespace, true );
+			String[] stringArray = convertStringToStringArray( stringValue, delimiter, stripWhitespace, false );
 
 			int[] intArray = new int[stringArray.Length];
 
 			for( int i = 0; i < stringArray.Length; i++ )
 			{
 				String s = (String) stringArray[i];
-				intArray[i] = s.GetHashCode();	
+				intArray[i] = int.Parse(s);	
 			} 
 			return intArray;
 		}
@@ -132,7 +132,7 @@ namespace CymeTor.Common.Util
 			for( int i = 0; i < stringArray.Length; i++ )
 			{
 				String s = (String) stringArray[i];
-				returnedIntArray[i] = s.GetHashCode();			
+				returnedIntArray[i] = int.Parse(s);			
 			}
 
 			return returnedIntArray;

@@ -270,7 +270,7 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			Criteria crit = new Criteria();
 			crit.AddEqualTo("createdby", userId);
-			int count = this._GetCount(typeof(ManifestItem), crit);
+			int count = this._GetCount(typeof(Manifest), crit);
 			return count;
 			
 		}

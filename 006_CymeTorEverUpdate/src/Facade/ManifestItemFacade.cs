@@ -193,7 +193,7 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			Criteria crit = new Criteria();
 			crit.AddEqualTo("companyid", companyId);
-			int count = this._GetCount(typeof(Manifest), crit);
+			int count = this._GetCount(typeof(ManifestItem), crit);
 			return count;
 			
 		}
