@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -43,39 +44,49 @@ namespace Tests
         [Fact]
         public void DeletingARequiredKeyAsksFirst()
         {
-            ConfigManager.Form1 form = new ConfigManager.Form1();
-            Field<MenuItem>(form, "menuItemNew").PerformClick();
-            form.Show();
-            Application.DoEvents();
-            DataGrid grid = Field<DataGrid>(form, "dataGrid1");
-            DataView view = (DataView)grid.DataSource;
-            MethodInfo processDialogKey = typeof(ConfigManager.CheckDeleteDataGrid).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic);
-            string asked = null;
-            using (Timer answer = new Timer { Interval = 50 })
+            // On a thread of its own: the licence refusal in Form1's constructor posts a quit
+            // message, and the message box's loop must meet none but this form's.
+            Exception failure = null;
+            Thread thread = new Thread(() => failure = Record.Exception(() =>
             {
-                answer.Tick += (sender, e) =>
+                ConfigManager.Form1 form = new ConfigManager.Form1();
+                Field<MenuItem>(form, "menuItemNew").PerformClick();
+                form.Show();
+                Application.DoEvents();
+                DataGrid grid = Field<DataGrid>(form, "dataGrid1");
+                DataView view = (DataView)grid.DataSource;
+                MethodInfo processDialogKey = typeof(ConfigManager.CheckDeleteDataGrid).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic);
+                string asked = null;
+                using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 50 })
                 {
-                    foreach (Form open in Application.OpenForms)
+                    answer.Tick += (sender, e) =>
                     {
-                        if (open != form && open.Modal)
+                        foreach (Form open in Application.OpenForms)
                         {
-                            asked = open.Text;
-                            open.DialogResult = DialogResult.No;
-                            break;
+                            if (open != form && open.Modal)
+                            {
+                                asked = open.Text;
+                                open.DialogResult = DialogResult.No;
+                                break;
+                            }
                         }
-                    }
-                };
-                answer.Start();
-                grid.CurrentRowIndex = view.Find("EUService.Update");
-                Assert.True((bool)processDialogKey.Invoke(grid, new object[] { Keys.Delete }));
-                Assert.Equal("Required Key", asked);
+                    };
+                    answer.Start();
+                    grid.CurrentRowIndex = view.Find("EUService.Update");
+                    Assert.True((bool)processDialogKey.Invoke(grid, new object[] { Keys.Delete }));
+                    Assert.Equal("Required Key", asked);
 
-                asked = null;
-                grid.CurrentRowIndex = view.Find("TempDir");
-                Assert.False((bool)processDialogKey.Invoke(grid, new object[] { Keys.Delete }));
-                Assert.Null(asked);
-            }
-            Close(form);
+                    asked = null;
+                    grid.CurrentRowIndex = view.Find("TempDir");
+                    Assert.False((bool)processDialogKey.Invoke(grid, new object[] { Keys.Delete }));
+                    Assert.Null(asked);
+                }
+                Close(form);
+            }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            Assert.Null(failure);
         }
 
         [Fact]

@@ -86,6 +86,8 @@ namespace Tests
             category.ManifestItems = new ArrayList { NewItem("b", ItemType.File, "b.dll", 20), NewItem("a", ItemType.LockedFile, "a.dll", 30), NewItem("reg", ItemType.RegistryEntry, null, 0) };
             categories.Update(category);
             int id = (int)category.PrimaryKey[0];
+            Assert.Equal("a.dll", items.FindByFileNameAndCategory(1, "a.dll", id).FileName);
+            Assert.Null(items.FindByFileNameAndCategory(1, "a.dll", id + 1));
 
             DataView byName = categories.GetSortedItemDataSource(1, id);
             Assert.Equal(3, byName.Count);
@@ -98,9 +100,29 @@ namespace Tests
             Assert.Equal("a.dll", files[0]["FileName"]);
             Assert.Equal("b.dll", categories.GetSortedFileItemDataSource(1, id, "FileName", "desc")[0]["FileName"]);
             Assert.Equal(0, categories.GetSortedItemDataSource(1, 0).Count);
+        }
 
-            Assert.Equal("a.dll", items.FindByFileNameAndCategory(1, "a.dll", id).FileName);
-            Assert.Null(items.FindByFileNameAndCategory(1, "a.dll", id + 1));
+        [Fact]
+        public void AFileListHoldsEachFileLinkedFromBothSidesOnce()
+        {
+            Category category = (Category)categories.NewCategory("Files", 1);
+            category.ManifestItems = new ArrayList();
+            foreach (string name in new[] { "c.dll", "a.dll", "b.dll" })
+            {
+                ManifestItem item = (ManifestItem)items.NewManifestItem(company, name, (int)ItemType.File);
+                item.FileName = name;
+                item.FileSize = 10;
+                item.Version = "1.1";
+                item.Categories = new ArrayList { category };
+                category.AddItem(item);
+            }
+            categories.Update(category);
+            int id = (int)category.PrimaryKey[0];
+
+            DataView byName = categories.GetSortedFileItemDataSource(1, id, "FileName", "asc");
+            Assert.Equal(new[] { "a.dll", "b.dll", "c.dll" }, new[] { byName[0]["FileName"], byName[1]["FileName"], byName[2]["FileName"] });
+            Assert.Equal(3, byName.Count);
+            Assert.Equal(3, categories.GetSortedFileItemDataSource(1, id, "Version", "desc").Count);
         }
 
         [Fact]
@@ -123,7 +145,22 @@ namespace Tests
             Assert.Equal(true, view[0]["RebootRequired"]);
             Assert.Equal("App", ((Application)view[0]["Application"]).Name);
             Assert.Equal(1, manifests.GetCountForCompany(1));
+            Assert.Equal(1, manifests.GetCountForUser("ann"));
+            Assert.Equal(2, items.GetCountForCompany(1));
             Assert.Equal(1, manifests.GetDataSource("name").Count);
+        }
+
+        [Fact]
+        public void AnEditOfAnItemIsWrittenWithItsManifest()
+        {
+            applications.Update((Application)applications.NewApplication(company, "App"));
+            Manifest manifest = (Manifest)manifests.NewManifest(1, 1, "1.0", "1.1", "Patch", "Fixes", 100, true, "ann");
+            ManifestItem item = NewItem("old", ItemType.File, "a.dll", 1);
+            manifests.AssignManifestItemToManifest(manifest, item);
+            manifests.Update(manifest);
+            item.Name = "new";
+            manifests.Update(manifest);
+            Assert.Equal("new", TestDatabase.Execute("SELECT name FROM ManifestItem"));
         }
 
         [Fact]

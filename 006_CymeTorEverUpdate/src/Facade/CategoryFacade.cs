@@ -77,9 +77,8 @@ namespace CymeTor.EverUpdate.Facade
         }
 
         /// <summary>
-        /// Only File, LockedFile and Assembly items are listed. Rows are keyed in a SortedList by
-        /// the chosen column, so two items with the same key value collapse to the last one
-        /// written; for example two files both named "a.dll" give a single row. An unknown
+        /// Only File, LockedFile and Assembly items are listed. Rows are grouped in a SortedList by
+        /// the chosen column, so items that share a value are all listed. An unknown
         /// sortColumn puts no rows in the list and the table comes back empty.
         /// </summary>
         public DataView GetSortedFileItemDataSource(int companyId, int catId, string sortColumn, string sortOrder)
@@ -134,24 +133,25 @@ namespace CymeTor.EverUpdate.Facade
                         switch (sortColumn)
                         {
                             case "FileName":
-                                sl[item.FileName] = dr;
+                                AddRow(sl, item.FileName, dr);
                                 break;
                             case "FileSize":
-                                sl[item.FileSize.Value] = dr;
+                                AddRow(sl, item.FileSize.Value, dr);
                                 break;
                             case "LastUpdate":
-                                sl[item.LastUpdate.Value] = dr;
+                                AddRow(sl, item.LastUpdate.Value, dr);
                                 break;
                             case "Version":
-                                sl[item.Version] = dr;
+                                AddRow(sl, item.Version, dr);
                                 break;
                             case "TargetLocation":
-                                sl[item.TargetPath] = dr;
+                                AddRow(sl, item.TargetPath, dr);
                                 break;
                         }
                     }
                 }
-                IList rows = sl.GetValueList();
+                ArrayList rows = new ArrayList();
+                foreach (ArrayList sameValue in sl.Values) rows.AddRange(sameValue);
                 // Only "asc", in any case, gives ascending order; any other value gives
                 // descending. sortOrder must not be null.
                 if (sortOrder.ToLower().Equals("asc"))
@@ -174,6 +174,12 @@ namespace CymeTor.EverUpdate.Facade
             }
 
             return new DataView(dataTable);
+        }
+
+        private static void AddRow(SortedList sl, object key, DataRow dr)
+        {
+            if (!sl.ContainsKey(key)) sl[key] = new ArrayList();
+            ((ArrayList)sl[key]).Add(dr);
         }
         /// <summary>
         /// Provides a single method to get a "design-time" dataset for use with the asp.net repeater control.

@@ -66,6 +66,7 @@ namespace Ojb.Net.Facade
         private readonly IDataProvider provider = DataProviderFactory.Instance;
         private readonly IDbConnection connection;
         private IDbTransaction transaction;
+        private readonly Hashtable loaded = new Hashtable();
 
         internal Broker(bool transactional)
         {
@@ -173,7 +174,7 @@ namespace Ojb.Net.Facade
         /// <summary>
         /// The object of a row: from the cache while it is there, else made through its
         /// constructor that takes the primary key and the fields in the repository's order, then
-        /// given its references and collections.
+        /// given its references. Either way its collections are read from the database.
         /// </summary>
         internal object Materialize(ClassDescriptor cd, Hashtable row)
         {
@@ -181,7 +182,7 @@ namespace Ojb.Net.Facade
             string cacheKey = CacheKey(cd, key);
             object obj = ObjectCacheFactory.ObjectCache.Get(cacheKey);
             if (obj != null)
-                return obj;
+                return LoadCollections(cd, obj, key);
 
             FieldDescriptor[] fields = cd.GetFieldDescriptors(false, true).Where(f => !f.ExcludeFromFactoryConstructor).ToArray();
             ConstructorInfo ctor = cd.GetClassType().GetConstructors().First(c => c.GetParameters().Length == fields.Length + 1 && c.GetParameters()[0].ParameterType == typeof(int));
@@ -199,6 +200,20 @@ namespace Ojb.Net.Facade
                 if (fk != null)
                     reference.PersistentField.SetValue(obj, FindByKey(reference.GetRelatedType(), Convert.ToInt32(fk)));
             }
+            LoadCollections(cd, obj, key);
+            ((EditableObject)obj).IsEdited = false;
+            return obj;
+        }
+
+        /// <summary>
+        /// Fills the object's collections as the database holds them, once for each broker; a
+        /// list already there keeps its identity.
+        /// </summary>
+        private object LoadCollections(ClassDescriptor cd, object obj, int key)
+        {
+            if (loaded.Contains(obj))
+                return obj;
+            loaded[obj] = obj;
             foreach (CollectionDescriptor collection in cd.CollectionDescriptors)
             {
                 ArrayList items = new ArrayList();
@@ -218,7 +233,15 @@ namespace Ojb.Net.Facade
                     criteria.AddEqualTo(collection.GetForeignKeyFieldDescriptor().ColumnName, key);
                     items = FindSet(collection.GetRelatedType(), criteria);
                 }
-                collection.PersistentField.SetValue(obj, items);
+                IList current = collection.PersistentField.GetValue(obj) as IList;
+                if (current == null)
+                    collection.PersistentField.SetValue(obj, items);
+                else
+                {
+                    current.Clear();
+                    foreach (object item in items)
+                        current.Add(item);
+                }
             }
             return obj;
         }
@@ -228,7 +251,7 @@ namespace Ojb.Net.Facade
             ClassDescriptor cd = Descriptor(type);
             object cached = ObjectCacheFactory.ObjectCache.Get(CacheKey(cd, key));
             if (cached != null)
-                return cached;
+                return LoadCollections(cd, cached, key);
             ArrayList rows = Rows(Generator.GetPreparedSelectByPkStatement(type), new object[] { key });
             return rows.Count == 0 ? null : Materialize(cd, (Hashtable)rows[0]);
         }

@@ -38,10 +38,13 @@ namespace Ojb.Net.Facade.Persist
                 command.ExecuteNonQuery();
         }
 
-        /// <summary>Deletes the object's link rows of an m:n collection.</summary>
-        private static void DeleteLinks(Broker broker, SqlGenerator generator, CollectionDescriptor collection, EditableObject obj)
+        /// <summary>Deletes the object's link rows of an m:n collection, or only its link to the given item.</summary>
+        private static void DeleteLinks(Broker broker, SqlGenerator generator, CollectionDescriptor collection, EditableObject obj, EditableObject item = null)
         {
-            Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), null, null), obj.PrimaryKey);
+            ArrayList values = new ArrayList(obj.PrimaryKey);
+            if (item != null)
+                values.AddRange(item.PrimaryKey);
+            Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), new object[] { collection.FkToItemClass }, item == null ? null : new ArrayList(item.PrimaryKey)), values);
         }
 
         private static void Store(Broker broker, EditableObject obj, Hashtable visited)
@@ -106,6 +109,8 @@ namespace Ojb.Net.Facade.Persist
                             Store(broker, item, visited);
                         ArrayList values = new ArrayList(obj.PrimaryKey);
                         values.AddRange(item.PrimaryKey);
+                        // A link reached from both of its sides is written once.
+                        DeleteLinks(broker, generator, collection, obj, item);
                         Execute(broker, generator.GetInsertStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), new object[] { collection.FkToItemClass }, new ArrayList(item.PrimaryKey)), values);
                     }
                 }

@@ -2,8 +2,10 @@
 // code): called members only.
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using Ojb.Net.Facade.Persist;
 using Ojb.Net.Framework.Po;
 
 namespace Ojb.Net.Facade.Po
@@ -19,6 +21,8 @@ namespace Ojb.Net.Facade.Po
         private object[] primaryKey;
         private bool isEdited;
         private bool isDeleted;
+        [NonSerialized]
+        private object[] storedValues;
 
         protected EditableObject()
         {
@@ -57,10 +61,23 @@ namespace Ojb.Net.Facade.Po
             set { primaryKey = value; }
         }
 
+        /// <summary>
+        /// Whether the object is to be written: so set, or a property marked [Mutator] changed
+        /// since the object was loaded or stored.
+        /// </summary>
         public bool IsEdited
         {
-            get { return isEdited; }
-            set { isEdited = value; }
+            get { return isEdited || storedValues != null && !storedValues.SequenceEqual(MutatorValues()); }
+            set
+            {
+                isEdited = value;
+                storedValues = value ? null : MutatorValues();
+            }
+        }
+
+        private object[] MutatorValues()
+        {
+            return GetType().GetProperties().Where(p => p.IsDefined(typeof(MutatorAttribute), true)).Select(p => p.GetValue(this, null)).ToArray();
         }
 
         public bool IsDeleted
@@ -78,7 +95,7 @@ namespace Ojb.Net.Facade.Po
 
 namespace Ojb.Net.Facade.Persist
 {
-    /// <summary>Marks a member that changes the object.</summary>
+    /// <summary>Marks a member that changes the object; a change of such a property marks it edited.</summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Method)]
     public class MutatorAttribute : Attribute
     {
