@@ -163,6 +163,38 @@ namespace Tests
         }
 
         [Fact]
+        public void RegistryInstallerCreatesAMissingKey()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(Key + @"\New", false);
+            ManifestItem item = new ManifestItem { RegistryTarget = @"HKCU\" + Key + @"\New\Value", Args = "REG_SZ,set" };
+            RegistryInstaller installer = new RegistryInstaller(item, null);
+            installer.Context = new InstallContext(null, new string[0]);
+            installer.Install(new Hashtable());
+            Assert.Equal("set", Registry.CurrentUser.OpenSubKey(Key + @"\New").GetValue("Value"));
+        }
+
+        [Fact]
+        public void ARunItemStartsItsProgramInTheApplicationFolder()
+        {
+            string dir = Path.Combine(System.Windows.Forms.Application.StartupPath, "run-test"), ran = Path.Combine(dir, "ran.txt");
+            Directory.CreateDirectory(dir);
+            File.Delete(ran);
+            File.WriteAllText(Path.Combine(dir, "record.sh"), "#!/bin/sh\necho \"$@\" > \"$(dirname \"$0\")/ran.txt\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(dir, "record.sh")).WaitForExit();
+            ArrayList events = new ArrayList();
+            RunInstaller installer = new RunInstaller(new ManifestItem { FileName = "record.sh", TargetPath = "${LIVEDIR}/run-test", Args = "a b" }, (sender, e) => events.Add(e.Type));
+
+            installer.Install(new Hashtable());
+            for (int i = 0; i < 100 && (!File.Exists(ran) || new FileInfo(ran).Length == 0); i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Equal("a b\n", File.ReadAllText(ran));
+            Assert.Equal(new object[] { UpdateEventType.ITEMSTART, UpdateEventType.ITEMEND }, events.ToArray());
+
+            installer.ManifestItemToInstall = new ManifestItem { FileName = "missing.sh", TargetPath = "${LIVEDIR}" };
+            Assert.Throws<Win32Exception>(() => installer.Install(new Hashtable()));
+        }
+
+        [Fact]
         public void InstallerFactoryGivesEachItemTypeItsInstaller()
         {
             Func<ItemType, Installer> get = t => InstallerFactory.GetInstaller(new ManifestItem { Type = t }, null);

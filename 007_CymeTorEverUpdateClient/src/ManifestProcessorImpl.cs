@@ -136,6 +136,7 @@ namespace CymeTor.EverUpdate.Client {
 					bool proceed = false;
 
 					switch (mi.Type) {
+					    case ItemType.Assembly:
 					    case ItemType.File:
 						proceed = true;
 

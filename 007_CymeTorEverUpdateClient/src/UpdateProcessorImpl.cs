@@ -98,6 +98,9 @@ namespace CymeTor.EverUpdate.Client {
 			reboot = true;
 		    }
 
+		    // the installers read the manifest's own backup choice
+		    myConfig ["BackupFiles"] = m.BackupFiles;
+
 		    //set-up the customInstaller - controls installation
 		    MasterInstaller customInstaller = new MasterInstaller (UpdateEvntHndlr);
 		    IDictionary savedState = new Hashtable ();
@@ -141,6 +144,9 @@ namespace CymeTor.EverUpdate.Client {
 			    log.Debug ("Call the 'Commit' method");
 			}
 			customInstaller.Commit (savedState);
+
+			// update workk
+			myConfig ["Version"] = m.FinalVersion;
 		    }
 
 		    catch (Exception myEx) {
@@ -154,9 +160,6 @@ namespace CymeTor.EverUpdate.Client {
 			// Undo any changes if the installation fails.
 			customInstaller.Rollback (savedState);
 		    }
-
-		    // update workk
-		    myConfig ["Version"] = m.FinalVersion;
 
 		    //raise event
 		    uArg = new UpdateEventArgs (UpdateEventType.MANIFESTEND, m.Name);
@@ -175,6 +178,7 @@ namespace CymeTor.EverUpdate.Client {
 		if (!reboot) {
 		    // remove temp_dir if no immediate reboot
 		    DirectoryInfo myTemp = new DirectoryInfo (myConfig ["TempDir"].ToString ());
+		    myTemp.Delete (true);
 		    myConfig.Remove ("TempDir");
 		}
 		// serialize config

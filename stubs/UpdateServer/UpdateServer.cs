@@ -43,7 +43,13 @@ namespace UpdateServer
                     try { context = listener.GetContext(); }
                     catch (Exception) { return; }
                     try { Answer(context, dataFolder, path); }
-                    catch (Exception e) { Console.Error.WriteLine(e); }
+                    catch (Exception e)
+                    {
+                        // Any failure of a handler is answered with a SOAP fault.
+                        Console.Error.WriteLine(e);
+                        try { Fault(context, e.Message); }
+                        catch (Exception) { }
+                    }
                     finally { context.Response.Close(); }
                 }
             });

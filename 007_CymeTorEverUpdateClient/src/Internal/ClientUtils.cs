@@ -74,9 +74,8 @@ namespace CymeTor.EverUpdate.Client.Internal {
 			if (log.IsDebugEnabled) { log.Debug("Start"); }
 			
 			Stream myFile = null;
-			// The singleton is cleared and refilled for the XML form, but the binary form replaces
-			// it with a freshly deserialized object, so Config.Instance and the returned object
-			// are then different.
+			// The singleton is cleared and refilled from either form, so Config.Instance and the
+			// returned object are the same.
 			Config myConfig = Config.Instance;
 			myConfig.Clear();
 			try {
@@ -95,7 +94,9 @@ namespace CymeTor.EverUpdate.Client.Internal {
 					// The binder limits which types the binary file may name; a new value type
 					// stored in the config must also be allowed there or loading fails.
 					bf.Binder = new ConfigBinder();
-					myConfig = (Config) bf.Deserialize(myFile);
+					foreach (DictionaryEntry entry in (Config) bf.Deserialize(myFile)) {
+						myConfig.Add((string) entry.Key, entry.Value);
+					}
 				}
 			} catch (Exception e) {
 				try {

@@ -146,12 +146,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             String backupFileName = CheckForBackup(mySavedState,destName);
 
             //copy the decrypted file
-            if (config["BackupFiles"] == null || (bool)config["BackupFiles"] == true)
-            {
-                // The copy only happens when BackupFiles is missing or true. When it is false,
-                // nothing is written but the item is still recorded.
-                CopyFile(decryptedFileName,destName);
-            }
+            CopyFile(decryptedFileName,destName);
 
             // Every FileInstaller in one session shares this table through the saved state, keyed
             // by manifest file name.
@@ -196,10 +191,9 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                     // Delete the installed file
                     File.Delete(installedFile.DestName);
 
-                    // The backup is copied onto SourceName, the temp-dir copy, and not onto
-                    // DestName.
+                    // The backup brings the replaced file back.
                     if (installedFile.BackupName != null && installedFile.BackupName.Length > 0)
-                        CopyFile(installedFile.BackupName, installedFile.SourceName);
+                        CopyFile(installedFile.BackupName, installedFile.DestName);
                 }
             }
             
@@ -214,8 +208,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             //get config values
             Config config = Config.Instance;
             
-            // Here a missing BackupFiles counts as false, the opposite of the default Install
-            // uses. When it is missing, Rollback restores nothing.
+            // A missing BackupFiles counts as false: no backup was taken, so Rollback restores
+            // nothing.
             if (config["BackupFiles"] != null && (bool)config["BackupFiles"] == true)
             {
                 //get the installed files from the mySavedState
@@ -226,7 +220,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                     if (installedFile != null)
                     {
                         if (installedFile.BackupName != null && installedFile.BackupName.Length > 0)
-                            CopyFile(installedFile.BackupName, installedFile.SourceName);
+                            CopyFile(installedFile.BackupName, installedFile.DestName);
                     }
                 }
             }
@@ -282,8 +276,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             string backupFileName="";
 
             Config config = Config.Instance;
-            // Unlike the copy step in InstallUnlockedFile, a missing BackupFiles turns backups off
-            // here.
+            // A missing BackupFiles turns backups off.
             if (config["BackupFiles"] == null || (bool)config["BackupFiles"] != true)
                 return "";
 

@@ -224,9 +224,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 
 					if (rk != null) 
 					{
-						// The key opens writable. A missing subkey or denied access returns null
-						// rather than creating the key.
-						rk = rk.OpenSubKey(regSubKeyPath,true);
+						// The key opens writable, and a missing subkey is created.
+						rk = rk.CreateSubKey(regSubKeyPath);
 					}
 					return rk;
 				}
