@@ -38,13 +38,23 @@ namespace Ojb.Net.Facade.Persist
                 command.ExecuteNonQuery();
         }
 
-        /// <summary>Deletes the object's link rows of an m:n collection, or only its link to the given item.</summary>
-        private static void DeleteLinks(Broker broker, SqlGenerator generator, CollectionDescriptor collection, EditableObject obj, EditableObject item = null)
+        /// <summary>Deletes the object's link rows of an m:n collection.</summary>
+        private static void DeleteLinks(Broker broker, SqlGenerator generator, CollectionDescriptor collection, EditableObject obj)
         {
+            Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), null, null), obj.PrimaryKey);
+        }
+
+        /// <summary>
+        /// Writes the link row of the object and the item once: a link reached from both of its
+        /// sides replaces the row written from the other side.
+        /// </summary>
+        private static void WriteLink(Broker broker, SqlGenerator generator, CollectionDescriptor collection, EditableObject obj, EditableObject item)
+        {
+            object[] thisColumns = { collection.FkToThisClass }, itemColumns = { collection.FkToItemClass };
             ArrayList values = new ArrayList(obj.PrimaryKey);
-            if (item != null)
-                values.AddRange(item.PrimaryKey);
-            Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), new object[] { collection.FkToItemClass }, item == null ? null : new ArrayList(item.PrimaryKey)), values);
+            values.AddRange(item.PrimaryKey);
+            Execute(broker, generator.GetDeleteStatement(collection.IndirectionTable, thisColumns, new ArrayList(obj.PrimaryKey), itemColumns, new ArrayList(item.PrimaryKey)), values);
+            Execute(broker, generator.GetInsertStatement(collection.IndirectionTable, thisColumns, new ArrayList(obj.PrimaryKey), itemColumns, new ArrayList(item.PrimaryKey)), values);
         }
 
         private static void Store(Broker broker, EditableObject obj, Hashtable visited)
@@ -107,11 +117,7 @@ namespace Ojb.Net.Facade.Persist
                     {
                         if (collection.CascadeStore || item.PrimaryKey == null)
                             Store(broker, item, visited);
-                        ArrayList values = new ArrayList(obj.PrimaryKey);
-                        values.AddRange(item.PrimaryKey);
-                        // A link reached from both of its sides is written once.
-                        DeleteLinks(broker, generator, collection, obj, item);
-                        Execute(broker, generator.GetInsertStatement(collection.IndirectionTable, new object[] { collection.FkToThisClass }, new ArrayList(obj.PrimaryKey), new object[] { collection.FkToItemClass }, new ArrayList(item.PrimaryKey)), values);
+                        WriteLink(broker, generator, collection, obj, item);
                     }
                 }
                 else
