@@ -37,6 +37,7 @@ namespace Tests
             string secret = encryption.Encrypt("update payload", "a key of some length");
             Assert.NotEqual("update payload", secret);
             Assert.Equal("update payload", new Encryption(provider).Decrypt(secret, "a key of some length"));
+            Assert.Equal("Grüße, Zoë", encryption.Decrypt(encryption.Encrypt("Grüße, Zoë", "a key"), "a key"));
         }
 
         [Theory]
@@ -78,6 +79,13 @@ namespace Tests
         {
             Assert.Equal(new[] { "a", "b", "c" }, Helpers.convertStringToStringArray(" a,b,c ", ',', true, false));
             Assert.Equal(new[] { "a", ",b", ",c" }, Helpers.convertStringToStringArray("a,b,c", ',', false, true));
+
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "one\ntwo\n");
+            Assert.Equal(new[] { "one", "two" }, Helpers.convertTextFileToLines(file));
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
         }
 
         [Fact]
@@ -155,11 +163,12 @@ namespace Tests
             logger.Configure(new LevelConfiguration());
             logger.info("below the level");
             logger.warn("at the level");
-            logger.fatal("above the level");
+            logger.fatal("above the level", new Exception("the cause"));
             string text = File.ReadAllText("test-logs/galtarex.log");
             Assert.DoesNotContain("below the level", text);
             Assert.Contains("[mapper] WARN: ", text);
             Assert.Contains("above the level", text);
+            Assert.Contains("the cause", text);
         }
 
         private class Names : ArrayListCommon

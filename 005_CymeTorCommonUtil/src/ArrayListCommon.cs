@@ -21,7 +21,7 @@ namespace CymeTor.Common.Util
 					returnedStuff.Append( "\r\n" );
 				}
 
-				returnedStuff.Append(eachObject.ToString());
+				returnedStuff.Append(eachObject);
 			}
 			
 			return returnedStuff.ToString();

@@ -45,11 +45,11 @@ namespace CymeTor.Common.Util
 			{
 				while(s.IndexOf("{") > pos )
 				{
-					if (s.IndexOf("}") > pos )
+					if (s.IndexOf("}", s.IndexOf("{")) > pos )
 					{
 						String  firstHalf = s.Substring(0, s.IndexOf("{"));
-						String  inBetween =  s.Substring(s.IndexOf("{") + 1, s.IndexOf("}") - s.IndexOf("{") -1);
-						String  secondHalf =  s.Substring(s.IndexOf("}") + 1, s.Length - s.IndexOf("}") - 1);
+						String  inBetween =  s.Substring(s.IndexOf("{") + 1, s.IndexOf("}", s.IndexOf("{")) - s.IndexOf("{") -1);
+						String  secondHalf =  s.Substring(s.IndexOf("}", s.IndexOf("{")) + 1, s.Length - s.IndexOf("}", s.IndexOf("{")) - 1);
 
 						String  replacementValue =  ConfigurationSettings.AppSettings[inBetween];
 

@@ -43,7 +43,7 @@ namespace CymeTor.Common.Util
 		public string Encrypt (string StringIn, string Key)
 		{
 			ICryptoTransform encryptor = algo.CreateEncryptor(GetLegalKey(Key), GetLegalIV(Key));
-            ASCIIEncoding textConverter = new ASCIIEncoding();
+            UTF8Encoding textConverter = new UTF8Encoding();
             byte[] bytesIn = textConverter.GetBytes(StringIn);
             byte[] bytesOut = PerformCryptoOperation(encryptor, bytesIn);
 
@@ -56,7 +56,7 @@ namespace CymeTor.Common.Util
 			ICryptoTransform encryptor = algo.CreateDecryptor(GetLegalKey(Key), GetLegalIV(Key));
             byte[] bytesIn = Convert.FromBase64String(StringIn);
 			byte[] bytesOut = PerformCryptoOperation(encryptor, bytesIn);
-            ASCIIEncoding textConverter = new ASCIIEncoding();
+            UTF8Encoding textConverter = new UTF8Encoding();
 			string StringOut = textConverter.GetString(bytesOut);
 			return StringOut;
 		}

@@ -31,7 +31,7 @@ namespace CymeTor.Common.Util
         {
             get
             {
-                return true;
+                return LoggingLevel.DEBUG >= Level;
             }
         }
 
@@ -144,16 +144,15 @@ namespace CymeTor.Common.Util
                 {
                     sw.WriteLine(((System.Exception)pObject).Message);
                     System.Console.Error.Write(((System.Exception)pObject).StackTrace);
-                    if (t != null)
-                    {
-                        sw.WriteLine(t.Message);
-                        System.Console.Error.Write(t.StackTrace);					
-                    }
-
                 }
                 else
                 {
                     sw.WriteLine("" + pObject);
+                }
+                if (t != null)
+                {
+                    sw.WriteLine(t.Message);
+                    System.Console.Error.Write(t.StackTrace);					
                 }
 
                 sw.Close();

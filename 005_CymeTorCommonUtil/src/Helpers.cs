@@ -24,6 +24,7 @@ namespace CymeTor.Common.Util
 			{
 				returnValue.Add( line );
 			}
+			input.Close();
 			
 			String[] fileAsArray = new String[ returnValue.Count ];
 			returnValue.CopyTo( fileAsArray );
