@@ -30,6 +30,7 @@ namespace Tests
         public void NewGivesTheGridTheDefaultKeys()
         {
             ConfigManager.Form1 form = new ConfigManager.Form1();
+            Assert.Null(Record.Exception(() => Field<MenuItem>(form, "menuItemSave").PerformClick()));
             Field<MenuItem>(form, "menuItemNew").PerformClick();
             DataView view = (DataView)Field<DataGrid>(form, "dataGrid1").DataSource;
             Assert.Equal(24, view.Count);
@@ -81,6 +82,14 @@ namespace Tests
                     Assert.False((bool)processDialogKey.Invoke(grid, new object[] { Keys.Delete }));
                     Assert.Null(asked);
                 }
+
+                // Other dialog keys go to the grid itself, and so does a Delete on the row for
+                // adding one, which has no key yet.
+                grid.CurrentCell = new DataGridCell(0, 0);
+                Assert.True((bool)processDialogKey.Invoke(grid, new object[] { Keys.Tab }));
+                Assert.Equal(1, grid.CurrentCell.ColumnNumber);
+                grid.CurrentRowIndex = view.Count;
+                processDialogKey.Invoke(grid, new object[] { Keys.Delete });
                 Close(form);
             }));
             thread.SetApartmentState(ApartmentState.STA);
@@ -96,17 +105,20 @@ namespace Tests
             Directory.CreateDirectory("test-files");
             File.WriteAllText(a, "");
             File.WriteAllText(b, "");
-            Registry.LocalMachine.CreateSubKey(HistoryKey).SetValue("FileHistory", new[] { a, b });
+            Registry.CurrentUser.CreateSubKey(HistoryKey).SetValue("FileHistory", new[] { a, b, @"test-files\gone.exl" });
 
             ConfigManager.Form1 form = new ConfigManager.Form1();
             MenuItem file = Field<MenuItem>(form, "menuItemFile");
             Assert.Equal(b, file.MenuItems[7].Text);
             file.MenuItems[7].PerformClick();
 
-            Assert.Equal(new[] { b, a }, (string[])Registry.LocalMachine.OpenSubKey(HistoryKey).GetValue("FileHistory"));
+            Assert.Equal(new[] { b, a, @"test-files\gone.exl" }, (string[])Registry.CurrentUser.OpenSubKey(HistoryKey).GetValue("FileHistory"));
             Assert.Equal(b, file.MenuItems[6].Text);
             string message = Field<Label>(form, "lblMsg").Text;
             Assert.StartsWith("Error opening file: The type initializer for 'CymeTor.EverUpdate.Client.Config' threw an exception", message);
+            Assert.Equal("", Field<string>(form, "filename"));
+            file.MenuItems[8].PerformClick();
+            Assert.Equal("", Field<string>(form, "filename"));
             Close(form);
         }
 

@@ -33,7 +33,7 @@ namespace ConfigManager
 			// go to next cell
 			if (msg.WParam.ToInt32() == 13)
 			{
-				SendKeys.Send("{Tab}"); 
+				if (msg.Msg == WM_KEYDOWN) SendKeys.Send("{Tab}"); 
 				return true;
 			}
 
@@ -43,7 +43,8 @@ namespace ConfigManager
 		// when it does pick up "Delete" this traps and prompts
 		protected override bool ProcessDialogKey(Keys keyData) 
 		{
-			if (keyData == Keys.Delete) 
+			// The grid's row for adding a new one has no row in the view yet.
+			if (keyData == Keys.Delete && this.DataSource != null && this.CurrentRowIndex < ((System.Data.DataView) this.DataSource).Count) 
 			{
 				System.Data.DataView myDataView;
 				System.Data.DataRowView myDataRowView;
@@ -51,7 +52,7 @@ namespace ConfigManager
 				// Reads the row through the sorted view, so CurrentRowIndex matches the grid's
 				// display order.
 				myDataRowView = myDataView[this.CurrentRowIndex];
-				string myKey = (string) myDataRowView.Row[0];
+				string myKey = myDataRowView.Row[0] as string;
 
 				if (myKey == "EUService.Update" ||
 					myKey == "Company" ||
@@ -75,7 +76,7 @@ namespace ConfigManager
 					DialogResult ok = MessageBox.Show("Are you sure you want to delete required key; " + myKey + "?", "Required Key", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 					if (ok == DialogResult.Yes) 
 					{
-						return false;
+						return base.ProcessDialogKey(keyData);
 					} 
 					else 
 					{
@@ -84,7 +85,7 @@ namespace ConfigManager
 				}
 			}
 			
-			return false;	
+			return base.ProcessDialogKey(keyData);	
 		}
 
 	}

@@ -37,7 +37,7 @@ namespace ConfigManager
 		private int lastFilterIndex = 1;
 
 		/// <summary>
-		/// Registry path under HKEY_LOCAL_MACHINE that holds the "FileHistory" string array shown
+		/// Registry path under HKEY_CURRENT_USER that holds the "FileHistory" string array shown
 		/// as recent files.
 		/// </summary>
 		private static string fileHistoryRegKey = "SOFTWARE\\CymeTor\\EverUpdate";
@@ -112,7 +112,7 @@ namespace ConfigManager
 			}
 			catch (System.Exception ex)
 			{
-				if (log.IsDebugEnabled) log.Error(ex.Message);
+				if (log.IsErrorEnabled) log.Error(ex.Message);
 
 				System.Windows.Forms.Application.Exit();
 			}
@@ -424,11 +424,10 @@ namespace ConfigManager
 				openFileDialog.RestoreDirectory = true;
 				if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK )
 				{
-					this.filename = openFileDialog.FileName;
 					// Remembered so that Save As on an unnamed config picks the same file type
 					// later.
 					this.lastFilterIndex = openFileDialog.FilterIndex;
-					OpenFile(this.filename);
+					OpenFile(openFileDialog.FileName);
 				}
 			} 			
 			catch (System.Exception ex) 
@@ -439,13 +438,11 @@ namespace ConfigManager
 
 		/// <summary>
 		/// The history is updated before the config is read, so a file that fails to load still
-		/// goes to the top of the recent list.
+		/// goes to the top of the recent list. The file becomes the current one only once loaded.
 		/// </summary>
 		private void OpenFile(string filename) 
 		{
 			if (log.IsDebugEnabled) log.Debug("OpenFile");
-
-			this.supressChangeTracking = true;
 
 			// add to file history
 			this.addFileHistory(filename);
@@ -455,6 +452,7 @@ namespace ConfigManager
 			this.initialDir = filename.Substring(0, filename.LastIndexOf("\\"));
 
 			CymeTor.EverUpdate.Client.Config cfg = CymeTor.EverUpdate.Client.Internal.ClientUtils.GetConfig(filename);
+			this.supressChangeTracking = true;
 			// Cleared after loading; any addToConfig call below sets it again because defaults
 			// were added.
 			this.needsToBeSaved = false;
@@ -487,9 +485,10 @@ namespace ConfigManager
 			if (cfg["InstallLogFile"] == null) this.addToConfig(cfg, "InstallLogFile", ".\\update.log");
 
 			InitializeDataSet(cfg);
+			this.filename = filename;
 
-			// Reset only on success; if loading throws, tracking stays suppressed until a later
-			// open finishes.
+			// Tracking is suppressed only after the file was read, so a file that fails to load
+			// leaves it on.
 			this.supressChangeTracking = false;
 		}
 		
@@ -513,6 +512,7 @@ namespace ConfigManager
 			if (log.IsDebugEnabled) log.Debug("menuItemSave_Click");
 
 			lblMsg.Text = "";
+			if (this.dataGrid1.DataSource == null) return;
 			CymeTor.EverUpdate.Client.Config cfg = MakeConfigFromGrid();
 			if (this.filename != "") 
 			{
@@ -533,6 +533,7 @@ namespace ConfigManager
 			if (log.IsDebugEnabled) log.Debug("menuItemSaveAs_Click");
 
 			lblMsg.Text = "";
+			if (this.dataGrid1.DataSource == null) return;
 			CymeTor.EverUpdate.Client.Config cfg = MakeConfigFromGrid();
 		
 			System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
@@ -652,12 +653,11 @@ namespace ConfigManager
 		}
 
 		/// <summary>
-		/// Writing under HKEY_LOCAL_MACHINE needs write access there; without it, opening or
-		/// creating the key throws in the constructor.
+		/// The history is the user's own, under HKEY_CURRENT_USER, which every user may write.
 		/// </summary>
 		private string[] getSaveHistory() 
 		{
-			RegistryKey rk = Registry.LocalMachine;
+			RegistryKey rk = Registry.CurrentUser;
 		
 			// make SubKey
 			RegistryKey sk = rk.OpenSubKey(fileHistoryRegKey, true);
@@ -674,6 +674,7 @@ namespace ConfigManager
 				fileHistory = FHarray;
 				sk.SetValue("FileHistory", fileHistory);
 			}
+			sk.Close();
 			
 			return fileHistory;
 		}
@@ -684,7 +685,7 @@ namespace ConfigManager
 		/// </summary>
 		private void addFileHistory(string fileName) 
 		{
-			RegistryKey rk = Registry.LocalMachine;
+			RegistryKey rk = Registry.CurrentUser;
 		
 			// make SubKey
 			RegistryKey sk = rk.OpenSubKey(fileHistoryRegKey, true);
@@ -748,6 +749,7 @@ namespace ConfigManager
 			}
 		
 			sk.SetValue("FileHistory", fileHistory);
+			sk.Close();
 
 			// delete any previous items in menu since item is possibly new
 			this.ClearFileHistory(); 
@@ -769,10 +771,10 @@ namespace ConfigManager
 		{
 			try 
 			{
-				this.filename = ((System.Windows.Forms.MenuItem) sender).Text;
-				if (System.IO.File.Exists(this.filename)) 
+				string fileName = ((System.Windows.Forms.MenuItem) sender).Text;
+				if (System.IO.File.Exists(fileName)) 
 				{
-					OpenFile(this.filename);
+					OpenFile(fileName);
 				}
 			}
 			catch (System.Exception ex) 
