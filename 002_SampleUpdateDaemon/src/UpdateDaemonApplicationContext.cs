@@ -236,6 +236,7 @@ namespace SampleUpdateDaemon
 				{
 					udKey.SetValue("LastUpdate", "");
 				}
+				udKey.Close();
 			}
 			catch(Exception se)
 			{
@@ -292,17 +293,25 @@ namespace SampleUpdateDaemon
 		/// </summary>
 		private static void CheckForUpdate()
 		{
-			RegistryKey local = Registry.LocalMachine;
-			RegistryKey udKey = local.OpenSubKey(updateDaemonRegKey, true);
-			if(udKey == null)
+			try
 			{
-				udKey = local.CreateSubKey(updateDaemonRegKey);
+				RegistryKey local = Registry.LocalMachine;
+				RegistryKey udKey = local.OpenSubKey(updateDaemonRegKey, true);
+				if(udKey == null)
+				{
+					udKey = local.CreateSubKey(updateDaemonRegKey);
+				}
+				
+				if(udKey != null)
+				{
+					// Recorded before the update runs, so a failed update still counts as a check.
+					udKey.SetValue("LastChecked", DateTime.Now.ToString());
+					udKey.Close();
+				}
 			}
-			
-			if(udKey != null)
+			catch(Exception se)
 			{
-				// Recorded before the update runs, so a failed update still counts as a check.
-				udKey.SetValue("LastChecked", DateTime.Now.ToString());
+				log.Error("Error while recording the update check", se);
 			}
 
 			// Perform update check and show the dialog box to the user if there are updates
@@ -343,6 +352,7 @@ namespace SampleUpdateDaemon
 					if(udKey != null)
 					{
 						udKey.SetValue("LastUpdate", DateTime.Now.ToString());
+						udKey.Close();
 					}
 				}
 			}
