@@ -12,6 +12,7 @@ namespace Ojb.Net.Core.Accesslayer.DataProvider
         {
         }
         static IDataProvider _instance = null;
+        static readonly object padlock = new object();
 
         public static IDataProvider Instance
         {
@@ -20,12 +21,15 @@ namespace Ojb.Net.Core.Accesslayer.DataProvider
                 // The provider is created once, from the type name in the DataProviderFactory app
                 // setting, and then shared by every statement. A missing or unresolvable name
                 // fails here on first use.
-                if (_instance == null)
+                lock (padlock)
                 {
-                    string dataProviderType = System.Configuration.ConfigurationSettings.AppSettings["DataProviderFactory"];
-                    _instance = (IDataProvider) System.Activator.CreateInstance (Type.GetType(dataProviderType));
+                    if (_instance == null)
+                    {
+                        string dataProviderType = System.Configuration.ConfigurationSettings.AppSettings["DataProviderFactory"];
+                        _instance = (IDataProvider) System.Activator.CreateInstance (Type.GetType(dataProviderType));
+                    }
+                    return _instance;
                 }
-                return _instance;
             }
         }
     }
