@@ -83,7 +83,10 @@ namespace Tests
         public void ACategorysItemsAreSortedBothWays()
         {
             Category category = (Category)categories.NewCategory("Files", 1);
-            category.ManifestItems = new ArrayList { NewItem("b", ItemType.File, "b.dll", 20), NewItem("a", ItemType.LockedFile, "a.dll", 30), NewItem("reg", ItemType.RegistryEntry, null, 0) };
+            ManifestItem undated = NewItem("b", ItemType.File, "b.dll", 20);
+            undated.LastUpdate = null;
+            items.Update(undated);
+            category.ManifestItems = new ArrayList { undated, NewItem("a", ItemType.LockedFile, "a.dll", 30), NewItem("reg", ItemType.RegistryEntry, null, 0) };
             categories.Update(category);
             int id = (int)category.PrimaryKey[0];
             Assert.Equal("a.dll", items.FindByFileNameAndCategory(1, "a.dll", id).FileName);
@@ -99,6 +102,7 @@ namespace Tests
             Assert.Equal(2, files.Count);
             Assert.Equal("a.dll", files[0]["FileName"]);
             Assert.Equal("b.dll", categories.GetSortedFileItemDataSource(1, id, "FileName", "desc")[0]["FileName"]);
+            Assert.Equal("b.dll", categories.GetSortedFileItemDataSource(1, id, "LastUpdate", "asc")[0]["FileName"]);
             Assert.Equal(0, categories.GetSortedItemDataSource(1, 0).Count);
         }
 
@@ -106,14 +110,13 @@ namespace Tests
         public void AFileListHoldsEachFileLinkedFromBothSidesOnce()
         {
             Category category = (Category)categories.NewCategory("Files", 1);
-            category.ManifestItems = new ArrayList();
             foreach (string name in new[] { "c.dll", "a.dll", "b.dll" })
             {
                 ManifestItem item = (ManifestItem)items.NewManifestItem(company, name, (int)ItemType.File);
                 item.FileName = name;
                 item.FileSize = 10;
                 item.Version = "1.1";
-                item.Categories = new ArrayList { category };
+                item.AddCategory(category);
                 category.AddItem(item);
             }
             categories.Update(category);
@@ -186,6 +189,7 @@ namespace Tests
             Assert.Same(user, users.FindByUserId("bob"));
             Assert.Same(user, users.FindByPK((int)user.PrimaryKey[0]));
             Assert.Equal("bob", users.GetDataSource(1, "userid", "asc")[0]["UserId"]);
+            Assert.Equal("Smith", TestDatabase.Execute("SELECT lastname FROM Users"));
             Assert.Equal(1, users.GetCount(new Criteria()));
             Exception e = Assert.Throws<Exception>(() => users.NewUser(9, "eve", "pw", "User", null, null, null));
             Assert.Equal("Company with id, 9 not found", e.Message);

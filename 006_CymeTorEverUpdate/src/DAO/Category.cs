@@ -135,11 +135,12 @@ namespace CymeTor.EverUpdate.DAO
 		}
 		
 		/// <summary>
-		/// Throws if ManifestItems has never been assigned, since no constructor creates the list.
+		/// Creates the list if ManifestItems has never been assigned.
 		/// </summary>
 		[Mutator]
 		public void AddItem(IManifestItem item)
 		{
+			if (this.manifestItems == null) this.manifestItems = new ArrayList();
 			this.manifestItems.Add(item);
 		}
 

@@ -322,11 +322,12 @@ namespace CymeTor.EverUpdate.DAO
 		}
 		
 		/// <summary>
-		/// Throws if Categories has never been assigned, since no constructor creates the list.
+		/// Creates the list if Categories has never been assigned.
 		/// </summary>
 		[Mutator]
 		public void AddCategory(ICategory item)
 		{
+			if (this.categories == null) this.categories = new ArrayList();
 			this.categories.Add(item);
 		}
 

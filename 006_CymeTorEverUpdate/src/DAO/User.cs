@@ -63,8 +63,7 @@ namespace CymeTor.EverUpdate.DAO
 		}
 
 		/// <summary>
-		/// Constructor for a new user; firstName, mInit and lastName are accepted but not stored,
-		/// so those properties stay null.
+		/// Constructor for a new user.
 		/// </summary>
 		public User(ICompany company, string userId, string password, string role, string firstName, string mInit, string lastName)
 		{
@@ -72,6 +71,9 @@ namespace CymeTor.EverUpdate.DAO
 			this.userId = userId;
 			this.password = password;
 			this.role = role;
+			this.firstName = firstName;
+			this.mInit = mInit;
+			this.lastName = lastName;
 			this.createDate = DateTime.Now;
 		}
 

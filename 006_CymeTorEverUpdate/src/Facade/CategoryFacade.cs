@@ -127,7 +127,7 @@ namespace CymeTor.EverUpdate.Facade
                         dr[1] = item.FileSize;
                         // Shown as local short date and time text, so sorting on this column must
                         // use the DateTime key, not this string.
-                        dr[2] = item.LastUpdate.Value.ToShortDateString() + " " + item.LastUpdate.Value.ToShortTimeString();
+                        dr[2] = item.LastUpdate == null ? "" : item.LastUpdate.Value.ToShortDateString() + " " + item.LastUpdate.Value.ToShortTimeString();
                         dr[3] = item.Version;
                         dr[4] = item.TargetPath;
                         switch (sortColumn)
@@ -136,10 +136,10 @@ namespace CymeTor.EverUpdate.Facade
                                 AddRow(sl, item.FileName, dr);
                                 break;
                             case "FileSize":
-                                AddRow(sl, item.FileSize.Value, dr);
+                                AddRow(sl, item.FileSize == null ? 0L : item.FileSize.Value, dr);
                                 break;
                             case "LastUpdate":
-                                AddRow(sl, item.LastUpdate.Value, dr);
+                                AddRow(sl, item.LastUpdate == null ? DateTime.MinValue : item.LastUpdate.Value, dr);
                                 break;
                             case "Version":
                                 AddRow(sl, item.Version, dr);
