@@ -158,6 +158,7 @@ namespace Tests
         {
             RoundTrip("DWORD", 7, "42", 42);
             RoundTrip("REG_SZ", "old", "new", "new");
+            RoundTrip("REG_SZ", "old,1", "new,2", "new,2");
             RoundTrip("REG_MULTI_SZ", new[] { "a", "b" }, "x\ny", new[] { "x", "y" });
             RoundTrip("REG_BINARY", new byte[] { 1, 2 }, "0AFF", new byte[] { 0x0A, 0xFF });
         }
@@ -225,6 +226,16 @@ namespace Tests
             key.SetValue("PendingFileRenameOperations", new[] { @"\??\x", @"!\??\y" });
             ClientUtils.AddFileRenameRegEntry(@"C:\app\a.dll", @"C:\app\b.dll");
             Assert.Equal(new[] { @"\??\x", @"!\??\y", @"\??\C:\app\a.dll", @"!\??\C:\app\b.dll" }, (string[])Registry.LocalMachine.OpenSubKey(session).GetValue("PendingFileRenameOperations"));
+
+            // A rolled-back locked file install takes back its renames and its staged copy.
+            string staged = Path.GetTempFileName();
+            ClientUtils.AddFileRenameRegEntry(staged, @"C:\app\a.dll");
+            Hashtable state = new Hashtable { { "LockedFile a.dll", new[] { @"C:\app\a.dll", @"C:\app\b.dll", staged } } };
+            LockedFileInstaller installer = new LockedFileInstaller(new ManifestItem { FileName = "a.dll" }, null);
+            installer.Context = new InstallContext(null, new string[0]);
+            installer.Rollback(state);
+            Assert.Equal(new[] { @"\??\x", @"!\??\y" }, (string[])Registry.LocalMachine.OpenSubKey(session).GetValue("PendingFileRenameOperations"));
+            Assert.False(File.Exists(staged));
             key.DeleteValue("PendingFileRenameOperations");
         }
 
@@ -256,6 +267,18 @@ namespace Tests
             Manifest[] list = { m("2.0", "3.0"), m("1.0", "2.0") };
             Array.Sort(list);
             Assert.Equal("1.0", list[0].Version);
+
+            // The same order where the decimal separator is a comma.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.True(m("1.5", "2").CompareTo(m("1.10", "2")) > 0);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -163,6 +163,8 @@ namespace CymeTor.EverUpdate.Client
 					_license.Dispose();
 					_license = null;
 				}
+				manifestProcessor.Dispose();
+				updateProcessor.Dispose();
 			}
 		}
 		#endregion

@@ -25,14 +25,20 @@ namespace CymeTor.EverUpdate.Client {
 
 	//implement IDisposable
 	public void Dispose() {
-	    if (progressForm != null) {
+	    Dispose (true);
+	    GC.SuppressFinalize (this);
+	}
+
+	// the form belongs to the UI thread: the finalizer leaves it alone
+	protected virtual void Dispose (bool disposing) {
+	    if (disposing && progressForm != null) {
 		progressForm.Close ();
 		progressForm = null;
 	    }
 	}
 
 	~ManifestProcessorImpl() {
-	    Dispose ();
+	    Dispose (false);
 	}
 	public Manifest[] FetchManifestList (out ResultCodes.Code rtnCode) {
 	    rtnCode = ResultCodes.Code.DialogOK;

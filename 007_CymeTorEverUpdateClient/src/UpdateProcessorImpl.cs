@@ -28,14 +28,20 @@ namespace CymeTor.EverUpdate.Client {
 
 	//implement IDisposable
 	public void Dispose() {
-	    if (progressForm != null) {
+	    Dispose (true);
+	    GC.SuppressFinalize (this);
+	}
+
+	// the form belongs to the UI thread: the finalizer leaves it alone
+	protected virtual void Dispose (bool disposing) {
+	    if (disposing && progressForm != null) {
 		progressForm.Close ();
 		progressForm = null;
 	    }
 	}
 
 	~UpdateProcessorImpl() {
-	    Dispose ();
+	    Dispose (false);
 	}
 
 	// apply the downloaded updates
@@ -47,6 +53,7 @@ namespace CymeTor.EverUpdate.Client {
 
 	    // restart flag
 	    bool reboot = false;
+	    bool failed = false;
 	    ResultCodes.Code dialogResult = ResultCodes.Code.DialogOK;
 
 	    // prompt for update?
@@ -159,6 +166,7 @@ namespace CymeTor.EverUpdate.Client {
 			}
 			// Undo any changes if the installation fails.
 			customInstaller.Rollback (savedState);
+			failed = true;
 		    }
 
 		    //raise event
@@ -193,7 +201,7 @@ namespace CymeTor.EverUpdate.Client {
 		    progressForm.Close ();
 		}
 
-		dialogResult = ResultCodes.Code.Success;
+		dialogResult = failed ? ResultCodes.Code.Failed : ResultCodes.Code.Success;
 	    }
 	    else {
 		dialogResult = ResultCodes.Code.DialogAbort;

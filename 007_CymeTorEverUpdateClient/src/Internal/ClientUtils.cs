@@ -183,9 +183,8 @@ namespace CymeTor.EverUpdate.Client.Internal {
 					serializer.Serialize(myFile, entries);
 					myFile.Close();
 				} else {
-					// OpenOrCreate does not truncate, so a shorter save leaves the old file's
-					// trailing bytes after the new data.
-					myFile = File.Open(path, FileMode.OpenOrCreate, FileAccess.Write);
+					// Create truncates, so a shorter save leaves none of the old file's bytes.
+					myFile = File.Open(path, FileMode.Create, FileAccess.Write);
 					BinaryFormatter bf = new BinaryFormatter();
 					bf.Serialize(myFile, config);
 				}
@@ -348,6 +347,24 @@ namespace CymeTor.EverUpdate.Client.Internal {
 			PendingRenameOperationsList.Add(@"!\??\" + toName);
 			
 			SessionManagerSubKey.SetValue("PendingFileRenameOperations", PendingRenameOperationsList.ToArray(typeof(string)));
+			SessionManagerSubKey.Close();
+		}
+
+		/// <summary>
+		/// Removes a pair that AddFileRenameRegEntry queued; the other entries stay.
+		/// </summary>
+		public static void RemoveFileRenameRegEntry(string fromName, string toName) 
+		{
+			RegistryKey SessionManagerSubKey = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Session Manager",true);
+			ArrayList PendingRenameOperationsList = new ArrayList((String[])SessionManagerSubKey.GetValue("PendingFileRenameOperations", new String[0]));
+			for (int i = 0; i + 1 < PendingRenameOperationsList.Count; i += 2) {
+				if (PendingRenameOperationsList[i].Equals(@"\??\" + fromName) && PendingRenameOperationsList[i+1].Equals(@"!\??\" + toName)) {
+					PendingRenameOperationsList.RemoveRange(i, 2);
+					break;
+				}
+			}
+			SessionManagerSubKey.SetValue("PendingFileRenameOperations", PendingRenameOperationsList.ToArray(typeof(string)));
+			SessionManagerSubKey.Close();
 		}
 
 		/// <summary>
@@ -394,8 +411,12 @@ namespace CymeTor.EverUpdate.Client.Internal {
 			XmlSerializer serializer = new XmlSerializer(typeof(ManifestListWrapper)); 
 			// The manifests always live in a file named manifest.xml inside the given folder.
 			myFile = File.Open(path + "/manifest.xml", FileMode.Open, FileAccess.Read);
-			ManifestListWrapper wrapper = (ManifestListWrapper) serializer.Deserialize(myFile);
-			myFile.Close();
+			ManifestListWrapper wrapper;
+			try {
+				wrapper = (ManifestListWrapper) serializer.Deserialize(myFile);
+			} finally {
+				myFile.Close();
+			}
 			return (Manifest[])wrapper.ManifestList.ToArray(typeof(Manifest));
 		}
 

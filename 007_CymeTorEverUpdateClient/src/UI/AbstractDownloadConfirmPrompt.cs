@@ -13,16 +13,18 @@ namespace CymeTor.EverUpdate.Client.UI
 	public abstract class AbstractDownloadConfirmPrompt : System.Windows.Forms.Form
 	{
 
-		private Manifest[] manifestList;
+		protected Manifest[] manifestList;
 
 		public virtual ResultCodes.Code ShowDownloadConfirmDialog( ref Manifest[] ManifestList )
 		{
-			// Only the reference is kept; since the array is passed by ref, a derived prompt can
-			// replace it to change which packages go ahead.
+			// Only the reference is kept; a derived prompt can replace it while shown to change
+			// which packages go ahead, and the array passed by ref gets the replacement.
 			manifestList = ManifestList;
 
 			// The caller should read ManifestList only after this modal call returns.
-			return ( ShowDialog() == DialogResult.OK ? ResultCodes.Code.DialogOK : ResultCodes.Code.DialogAbort );
+			ResultCodes.Code result = ( ShowDialog() == DialogResult.OK ? ResultCodes.Code.DialogOK : ResultCodes.Code.DialogAbort );
+			ManifestList = manifestList;
+			return result;
 		}
 	}
 

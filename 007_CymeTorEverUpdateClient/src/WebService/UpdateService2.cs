@@ -259,10 +259,10 @@ namespace CymeTor.EverUpdate.Client.WebService {
             
             try
             {
-                // Conversion uses the current culture, so "1.5" may fail to parse or mean
-                // something else where the decimal separator is a comma.
-                thisVer = Convert.ToDecimal(this.Version);
-                thatVer = Convert.ToDecimal(pack.Version);
+                // Versions are read with the invariant culture, so "1.5" is one and a half
+                // wherever the client runs.
+                thisVer = Convert.ToDecimal(this.Version, System.Globalization.CultureInfo.InvariantCulture);
+                thatVer = Convert.ToDecimal(pack.Version, System.Globalization.CultureInfo.InvariantCulture);
                 
                 // Equal numeric versions fall through to the FinalVersion comparison rather than
                 // returning 0.
@@ -304,8 +304,8 @@ namespace CymeTor.EverUpdate.Client.WebService {
             try
             {
                 // A null FinalVersion converts to 0, so null and "0" compare as equal.
-                thisFinVer = Convert.ToDecimal(this.FinalVersion);
-                thatFinVer = Convert.ToDecimal(pack.FinalVersion);
+                thisFinVer = Convert.ToDecimal(this.FinalVersion, System.Globalization.CultureInfo.InvariantCulture);
+                thatFinVer = Convert.ToDecimal(pack.FinalVersion, System.Globalization.CultureInfo.InvariantCulture);
                 
                 // Equal final versions drop through to the closing return 0.
                 if( thisFinVer != thatFinVer )

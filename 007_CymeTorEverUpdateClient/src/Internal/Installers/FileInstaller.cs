@@ -104,10 +104,9 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             String fileFullPath = Path.Combine(tempTargetPath,updateFileName);
 
         
-            String destName= "";
+            // Any other TargetPath is relative to destDir too; an absolute one must lie inside it.
+            String destName= Path.Combine(destDir,fileFullPath);
 
-            // Only ".\" and "..\" prefixes give a destination. Any other TargetPath leaves
-            // destName empty, and the check below is skipped.
             if (fileFullPath.StartsWith(@".\"))
             {
                 //trim off the relative path input ".\" and prepend the destDir for an absolute path.
@@ -136,7 +135,6 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                 
             }
 
-            // An empty destName means no relative prefix matched, so there is nothing to confine.
             if (destName.Length > 0)
                 CheckWithinDirectory(destDir, destName);
             CheckWithinDirectory((String)config["TempDir"], decryptedFileName);

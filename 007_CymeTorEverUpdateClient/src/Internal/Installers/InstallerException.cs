@@ -20,7 +20,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             // again.
             if(log.IsErrorEnabled){log.Error(message);}
             
-            if(log.IsDebugEnabled){ log.Debug(StackTrace);}
+            if(log.IsDebugEnabled){ log.Debug(Environment.StackTrace);}
 	    }
 
 	    /// <param name="message">
@@ -37,7 +37,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
             // constructor throw.
             if(log.IsErrorEnabled){ log.Error("Caused by:"+source.Message);}  
            
-            if(log.IsDebugEnabled){ log.Debug(StackTrace);}
+            if(log.IsDebugEnabled){ log.Debug(Environment.StackTrace);}
 	    }
 
 	    private static readonly ILog log =log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

@@ -50,7 +50,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                 String tempTargetPath =  PathUtils.ReplacePathTokens(manifestItem.TargetPath).Replace('/','\\');
                 String fileFullPath = Path.Combine(tempTargetPath,updateFileName);
                 
-                String destName= "";
+                // Any other TargetPath is relative to destDir too; an absolute one must lie inside it.
+                String destName= Path.Combine(destDir,fileFullPath);
 
                 if (fileFullPath.StartsWith(@".\"))
                 {
@@ -77,8 +78,6 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                     CheckWithinDirectory(destDir, destName);
 
 
-                // An empty destName ends up here as well. File.Exists("") is false, so the item
-                // goes to the unlocked path.
                 if (File.Exists(destName))
                 { //file needs moving, all of this should really be in Installer.install
                     // A random hex suffix keeps repeated updates from reusing the same name.
@@ -99,8 +98,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                         // backup before the new file takes its name.
                         ClientUtils.AddFileRenameRegEntry(destName, backupFileName);
                         // The undo entry is only kept in memory until MasterInstaller calls Close.
-                        // It records moveDestName, not the backup path that was queued.
-                        LockedFileUndoLog.GetInstance().AddUndoEntry(destName, moveDestName,sourceName);
+                        // It records the backup path that was queued.
+                        LockedFileUndoLog.GetInstance().AddUndoEntry(destName, backupFileName,sourceName);
                     }
 
                     String installFileName = destName+"_INS_"+ClientUtils.GetRandomBytesAsHexString(4);
@@ -110,6 +109,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                     // This must come after the backup rename so the reboot pass frees destName
                     // first.
                     ClientUtils.AddFileRenameRegEntry(installFileName, destName);
+                    // Rollback takes back what was queued and staged for this item.
+                    mySavedState["LockedFile " + manifestItem.FileName] = new string[] { destName, backupFileName, installFileName };
                 }
                 else
                 { 
@@ -147,12 +148,20 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 		}
 
 		/// <summary>
-		/// The rename entries are not removed, so a rolled-back locked install still applies at the
-		/// next reboot.
+		/// The rename entries queued by Install are removed and the staged copy deleted, so a
+		/// rolled-back locked install is not applied at the next reboot.
 		/// </summary>
 		public override void Rollback(IDictionary mySavedState)
 		{
 			LogDebug("Rollback: "+ manifestItem.FileName);
+
+            string[] queued = (string[])mySavedState["LockedFile " + manifestItem.FileName];
+            if (queued != null)
+            {
+                ClientUtils.RemoveFileRenameRegEntry(queued[0], queued[1]);
+                ClientUtils.RemoveFileRenameRegEntry(queued[2], queued[0]);
+                File.Delete(queued[2]);
+            }
 
 			LogDebug("Rollback succeeded: "+ manifestItem.FileName);
 

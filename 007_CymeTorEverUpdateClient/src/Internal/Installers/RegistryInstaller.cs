@@ -65,13 +65,14 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                     {
                         rk.DeleteValue(regValueKey, false);
                     }
-                    // Only the first comma splits type from value, so a value containing commas is
-                    // truncated. Args without a comma throws.
-                    string[] args = this.manifestItem.Args.Split(',');
+                    // Only the first comma splits type from value, so a value may hold commas.
+                    // Args without a comma throws.
+                    string[] args = this.manifestItem.Args.Split(new char[] {','}, 2);
                     string regType=args[0];
                     string regStrValue=args[1];
 
                     CreatRegistryEntry(rk, regValueKey, regType, regStrValue);
+                    rk.Close();
                 }
 
                 LogDebug("Installed: "+ manifestItem.FileName);
@@ -162,14 +163,15 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 						// full undo.
 						if (regOperation.Equals("ADD")) 
 						{
+							rk.Close();
 							return;
 						}
 
-                        // The saved string is "CHANGE,path,value,type". Since path and value are
-                        // not escaped, a value with commas puts the wrong fields at these indexes.
+                        // The saved string is "CHANGE,path,value,type"; the type is the last field,
+                        // so a value with commas keeps them.
                         string regName=args[1];
-                        string regType=args[3];
-                        string regStrValue=args[2];
+                        string regType=args[args.Length-1];
+                        string regStrValue=String.Join(",", args, 2, args.Length-3);
 
 						//Create the restorable sub key. If the key path is invalid, it
 						//is not created.
@@ -184,6 +186,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 				{
 					LogError("Don't see key, "+regValueKey+" a registry location, "+regPath);
 				}
+				rk.Close();
 			}
 		}
 
@@ -231,7 +234,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 				}
 				else
 				{
-					if(log.IsErrorEnabled){log.Debug("Invalid hive for reg key: "+regPath);}
+					if(log.IsErrorEnabled){log.Error("Invalid hive for reg key: "+regPath);}
                     
                     if (Context.IsParameterTrue("LogtoConsole"))
                         Context.LogMessage("Invalid hive for reg key: "+regPath);
@@ -241,7 +244,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 			}
 			else
 			{
-                if(log.IsErrorEnabled){log.Debug("Invalid reg key: "+regPath);}
+                if(log.IsErrorEnabled){log.Error("Invalid reg key: "+regPath);}
                 
                 if (Context.IsParameterTrue("LogtoConsole"))
                     Context.LogMessage("Invalid reg key: "+regPath);
@@ -257,9 +260,9 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 				return null;
 			int valIx  = regPath.LastIndexOf(@"\");
 			string regVal = null;
-			// "HKLM\Soft\Val" has valIx 9, giving "Val". A path with its last '\' at index 7 or
-			// below gives null.
-			if(valIx > 7)
+			// "HKLM\Soft\Val" has valIx 9, giving "Val". A path whose last '\' is the one after the
+			// hive gives null.
+			if(valIx > regPath.IndexOf(@"\"))
 			{
 				regVal = regPath.Substring(valIx+1);
 			}
@@ -307,6 +310,10 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                 {	// it's DWORD
                     backupString+="DWORD";
                 } 
+                else if(val is Int64) 
+                {	// it's QWORD
+                    backupString+="QWORD";
+                } 
                 else if(val is string)
                 {	//it's REG_SZ
                     backupString+="REG_SZ";
@@ -336,6 +343,10 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 				// A non-numeric DWORD text throws FormatException, which the caller turns into an
 				// InstallerException.
 				rk.SetValue(regValueKey,Int32.Parse(strValue));
+			}
+			else if (regType.Equals("QWORD"))
+			{
+				rk.SetValue(regValueKey,Int64.Parse(strValue),RegistryValueKind.QWord);
 			}
 			else if (regType.Equals("REG_BINARY"))
 			{
