@@ -135,8 +135,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                 
             }
 
-            if (destName.Length > 0)
-                CheckWithinDirectory(destDir, destName);
+            CheckWithinDirectory(destDir, destName);
             CheckWithinDirectory((String)config["TempDir"], decryptedFileName);
             
             // The backup has to be taken before the copy. It captures the file being replaced, and

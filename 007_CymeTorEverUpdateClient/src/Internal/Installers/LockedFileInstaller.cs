@@ -74,8 +74,7 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
                 
                 }
 
-                if (destName.Length > 0)
-                    CheckWithinDirectory(destDir, destName);
+                CheckWithinDirectory(destDir, destName);
 
 
                 if (File.Exists(destName))
