@@ -31,7 +31,7 @@ namespace ConfigManager
 			}
 			
 			// go to next cell
-			if (msg.WParam.ToInt32() == 13)
+			if (msg.WParam.ToInt32() == (int) Keys.Enter)
 			{
 				if (msg.Msg == WM_KEYDOWN) SendKeys.Send("{Tab}"); 
 				return true;

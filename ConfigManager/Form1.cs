@@ -670,8 +670,7 @@ namespace ConfigManager
 			string[] fileHistory = (string[]) sk.GetValue("FileHistory");
 			if (fileHistory == null) 
 			{
-				string[] FHarray = new string[0]; // empty
-				fileHistory = FHarray;
+				fileHistory = new string[0]; // empty
 				sk.SetValue("FileHistory", fileHistory);
 			}
 			sk.Close();
@@ -695,8 +694,7 @@ namespace ConfigManager
 			string[] fileHistory = (string[]) sk.GetValue("FileHistory");
 			if (fileHistory == null || fileHistory.Length == 0) 
 			{
-				string[] FHarray = new string[0]; // empty
-				fileHistory = FHarray;
+				fileHistory = new string[0]; // empty
 			}
 		
 			//Check to see if the item exists, and if so, move it to the front
