@@ -12,7 +12,7 @@ namespace Ojb.Net.Core.Accesslayer.DataProvider
     /// </summary>
     internal sealed class SqlClientDataProviderWithIdentitySupport : SqlClientDataProvider
     {
-        private class MySqlGenerator : SqlGenerator
+        private class IdentitySqlGenerator : SqlGenerator
         {
             public override string GetPreparedInsertStatement(Type persistableObjectType)
             {
@@ -24,11 +24,11 @@ namespace Ojb.Net.Core.Accesslayer.DataProvider
         }
         public override ISqlGenerator GetSqlGenerator()
         {
-            return new MySqlGenerator();
+            return new IdentitySqlGenerator();
         }
 
         /// <summary>
-        /// This must stay in step with MySqlGenerator: reporting true promises that insert
+        /// This must stay in step with IdentitySqlGenerator: reporting true promises that insert
         /// statements return the generated key.
         /// </summary>
         public override bool SupportsIdentityColumns

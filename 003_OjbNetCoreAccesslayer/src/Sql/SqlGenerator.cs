@@ -24,29 +24,17 @@ namespace Ojb.Net.Core.Accesslayer.Sql
 
         public virtual string GetPreparedDeleteStatement(Type persistableObjectType)
         {
-            SqlStatement sqlDeleteByPkStatement =
-                new SqlDeleteByPkStatement(persistableObjectType);
-            string result = sqlDeleteByPkStatement.GetStatement();
-
-            return result;
+            return new SqlDeleteByPkStatement(persistableObjectType).GetStatement();
         }
 
         public virtual string GetPreparedInsertStatement(Type persistableObjectType)
         {
-            SqlStatement sqlInsertStatement =
-                new SqlInsertStatement(persistableObjectType);
-            string result = sqlInsertStatement.GetStatement();
-
-            return result;
+            return new SqlInsertStatement(persistableObjectType).GetStatement();
         }
 
         public virtual string GetPreparedSelectByPkStatement(Type persistableObjectType)
         {
-            SqlStatement sqlSelectByPkStatement =
-                new SqlSelectByPkStatement(persistableObjectType);
-            string result = sqlSelectByPkStatement.GetStatement();
-
-            return result;
+            return new SqlSelectByPkStatement(persistableObjectType).GetStatement();
         }
 
         public virtual string GetPreparedSelectStatement(IQuery query, Type persistableObjectType)
@@ -86,16 +74,12 @@ namespace Ojb.Net.Core.Accesslayer.Sql
         public virtual string GetPreparedCountStatement(IQuery query, Type persistableObjectType)
         {
             // A null column list is passed because a count needs no select list.
-            return new SqlCountStatement(persistableObjectType, null, query).GetStatement(); ;
+            return new SqlCountStatement(persistableObjectType, null, query).GetStatement();
         }
 
         public virtual string GetPreparedUpdateStatement(Type persistableObjectType)
         {
-            SqlStatement sqlUpdateStatement =
-                new SqlUpdateStatement(persistableObjectType);
-            string result = sqlUpdateStatement.GetStatement();
-
-            return result;
+            return new SqlUpdateStatement(persistableObjectType).GetStatement();
         }
 
         #endregion
@@ -122,11 +106,7 @@ namespace Ojb.Net.Core.Accesslayer.Sql
             Array.Copy(primaryKey1.ToArray(), 0, values, 0, primaryKey1.Count);
             Array.Copy(pkColumns2, 0, columns, pkColumns1.Length, pkColumns2.Length);
             Array.Copy(primaryKey2.ToArray(), 0, values, primaryKey1.Count, primaryKey2.Count);
-            SqlStatement statement =
-                new SqlInsertMNStatement(fullTableName, columns, values);
-            String result = statement.GetStatement();
-
-            return result;
+            return new SqlInsertMNStatement(fullTableName, columns, values).GetStatement();
         }
 
         /// <summary>
@@ -152,11 +132,7 @@ namespace Ojb.Net.Core.Accesslayer.Sql
             Array.Copy(columns, 0, cols, 0, cols.Length);
             Array.Copy(selectColumns, 0, sels, 0, sels.Length);
 
-            SqlStatement statement =
-                new SqlSelectMNStatement(fullTableName, sels, cols, values);
-            String result = statement.GetStatement();
-
-            return result;
+            return new SqlSelectMNStatement(fullTableName, sels, cols, values).GetStatement();
         }
 
         /// <summary>
@@ -187,11 +163,7 @@ namespace Ojb.Net.Core.Accesslayer.Sql
                 Array.Copy(pkColumns2, 0, columns, pkColumns1.Length, pkColumns2.Length);
                 Array.Copy(primaryKey2.ToArray(), 0, values, primaryKey1.Count, primaryKey2.Count);
             }
-            SqlStatement statement =
-                new SqlDeleteMNStatement(fullTableName, columns, values);
-            string sqlString = statement.GetStatement();
-
-            return sqlString;
+            return new SqlDeleteMNStatement(fullTableName, columns, values).GetStatement();
         }
 
         /// <summary>
