@@ -29,8 +29,8 @@ namespace CymeTor.Common.Util
 		public static String[] GetConfigAppSettings()
 		{
 			NameValueCollection myAppSettings = ConfigurationSettings.AppSettings;
-			System.Collections.IEnumerator myEnumerator =((NameObjectCollectionBase)myAppSettings).GetEnumerator();
-			String[] myAppSettingsNames =new String[((NameObjectCollectionBase)myAppSettings).Count];
+			System.Collections.IEnumerator myEnumerator =myAppSettings.GetEnumerator();
+			String[] myAppSettingsNames =new String[myAppSettings.Count];
 			int i = 0;
 			//Load all keys into String array
 			while (myEnumerator.MoveNext())

@@ -79,7 +79,7 @@ namespace CymeTor.Common.Util
 
 				for ( int sbccount = 0; sbccount < sbytes.Length; sbccount++ )
 				{
-					sbytes[ sbccount ] = (int) s[ sbccount ];
+					sbytes[ sbccount ] = s[ sbccount ];
 					sb.Append( sbytes[ sbccount ] + "=" + s[ sbccount ] + "][ " );
 				} 
 			}

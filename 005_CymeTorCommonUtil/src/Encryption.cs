@@ -47,18 +47,16 @@ namespace CymeTor.Common.Util
             byte[] bytesIn = textConverter.GetBytes(StringIn);
             byte[] bytesOut = PerformCryptoOperation(encryptor, bytesIn);
 
-            string StringOut = Convert.ToBase64String(bytesOut);          
-			return StringOut;
+			return Convert.ToBase64String(bytesOut);
 		}
 
 		public string Decrypt (string StringIn, string Key)
 		{
-			ICryptoTransform encryptor = algo.CreateDecryptor(GetLegalKey(Key), GetLegalIV(Key));
+			ICryptoTransform decryptor = algo.CreateDecryptor(GetLegalKey(Key), GetLegalIV(Key));
             byte[] bytesIn = Convert.FromBase64String(StringIn);
-			byte[] bytesOut = PerformCryptoOperation(encryptor, bytesIn);
+			byte[] bytesOut = PerformCryptoOperation(decryptor, bytesIn);
             UTF8Encoding textConverter = new UTF8Encoding();
-			string StringOut = textConverter.GetString(bytesOut);
-			return StringOut;
+			return textConverter.GetString(bytesOut);
 		}
 
 		private byte[]  GetLegalKey  (string Key)
@@ -92,7 +90,7 @@ namespace CymeTor.Common.Util
 			{
 				sTemp = Key;
 			}
-            return Encoding.ASCII.GetBytes (sTemp); ;
+            return Encoding.ASCII.GetBytes (sTemp);
 		}
 
         private byte[] GetLegalIV (string block)

@@ -171,23 +171,23 @@ namespace CymeTor.Common.Util
             ILoggingConfiguration loggingConfig = ((ILoggingConfiguration) config);
             String level = loggingConfig.GetLogLevel(name);
 
-            if (level.ToUpper().Equals(("DEBUG").ToUpper()))
+            if (level.ToUpper().Equals("DEBUG"))
             {
                 this.level = LoggingLevel.DEBUG;
             }
-            else if (level.ToUpper().Equals(("INFO").ToUpper()))
+            else if (level.ToUpper().Equals("INFO"))
             {
                 this.level = LoggingLevel.INFO;
             }
-            else if (level.ToUpper().Equals(("WARN").ToUpper()))
+            else if (level.ToUpper().Equals("WARN"))
             {
                 this.level = LoggingLevel.WARN;
             }
-            else if (level.ToUpper().Equals(("ERROR").ToUpper()))
+            else if (level.ToUpper().Equals("ERROR"))
             {
                 this.level = LoggingLevel.ERROR;
             }
-            else if (level.ToUpper().Equals(("FATAL").ToUpper()))
+            else if (level.ToUpper().Equals("FATAL"))
             {
                 this.level = LoggingLevel.FATAL;
             }

@@ -94,7 +94,7 @@ namespace CymeTor.Common.Util
 
 			for (int i =0; i< stringValue.Length; i++ )
 			{
-				intArray[i] = (int) stringValue[i];
+				intArray[i] = stringValue[i];
 			}
 			return intArray;
 		}
@@ -119,7 +119,7 @@ namespace CymeTor.Common.Util
 
 			for( int i = 0; i < stringArray.Length; i++ )
 			{
-				String s = (String) stringArray[i];
+				String s = stringArray[i];
 				intArray[i] = int.Parse(s);	
 			} 
 			return intArray;
@@ -132,7 +132,7 @@ namespace CymeTor.Common.Util
 
 			for( int i = 0; i < stringArray.Length; i++ )
 			{
-				String s = (String) stringArray[i];
+				String s = stringArray[i];
 				returnedIntArray[i] = int.Parse(s);			
 			}
 
@@ -181,7 +181,7 @@ namespace CymeTor.Common.Util
 				Boolean skip = false;
 				for( Int32 j = 0; j < valuesToStrip.Length; j++ )
 				{
-					if ( sourceArray[i] == (Int32) valuesToStrip[j] )
+					if ( sourceArray[i] == valuesToStrip[j] )
 					{
 						skip = true;
 						offset++;
@@ -191,7 +191,7 @@ namespace CymeTor.Common.Util
 				if ( !skip )
 				{
 					returnValues.Add( sourceArray[i] );
-					map.Add( lastCount++, (Int32) offset );
+					map.Add( lastCount++, offset );
 				}
 			}
 			return Helpers.convertObjectArrayToIntArray( returnValues.ToArray() );
