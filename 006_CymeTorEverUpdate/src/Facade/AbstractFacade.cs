@@ -75,8 +75,7 @@ namespace CymeTor.EverUpdate.Facade
         {
             // This mutates the caller's Criteria, so reusing it adds the id condition again.
             crit.AddNotNull("id");
-            IList boc = QueryFacade.FindObjectSet(type, crit);
-            return boc;
+            return QueryFacade.FindObjectSet(type, crit);
         }
 
         /// <summary>Finds a collection of business objects of the specified type.</summary>
@@ -99,8 +98,7 @@ namespace CymeTor.EverUpdate.Facade
             // This also mutates the criteria passed in, so a Criteria shared with a later find
             // will carry the id filter.
             criteria.AddNotNull("id");
-            int i = QueryFacade.GetCount(type, criteria, true);
-            return i;
+            return QueryFacade.GetCount(type, criteria, true);
         }
 
         /// <summary>Searches for an qbject or set of objects based on the filter and

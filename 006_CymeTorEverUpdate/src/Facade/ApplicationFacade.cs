@@ -104,8 +104,7 @@ namespace CymeTor.EverUpdate.Facade
             // The not-null filter on id stands in for "no filter", so every row with a key is
             // returned.
             criteria.AddNotNull("id");
-            IList applications = this._FindAll(typeof(Application), criteria);
-            return applications;
+            return this._FindAll(typeof(Application), criteria);
         }
 
         public IList FindDistinctByCriteria(Criteria criteria)

@@ -62,8 +62,7 @@ namespace CymeTor.EverUpdate.Facade
             criteria.AddEqualTo("companyId", comp);
             criteria.AddOrderBy("parentid");
             criteria.AddOrderBy("id");
-            IList catTree = _FindByCriteria(typeof(Category), criteria);
-            return catTree;
+            return _FindByCriteria(typeof(Category), criteria);
         }
 
         #region DataView retrievals
@@ -347,8 +346,7 @@ namespace CymeTor.EverUpdate.Facade
         {
             Criteria criteria = new Criteria();
             criteria.AddNotNull("id");
-            IList Categorys = this._FindAll(typeof(Category), criteria);
-            return Categorys;
+            return this._FindAll(typeof(Category), criteria);
         }
 
         public IList FindDistinctByCriteria(Criteria criteria)

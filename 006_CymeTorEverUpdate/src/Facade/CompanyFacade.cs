@@ -93,8 +93,7 @@ namespace CymeTor.EverUpdate.Facade
             // The not-null condition on id matches every stored company, acting as an empty
             // filter.
             criteria.AddNotNull("id");
-            IList companies = this._FindAll(typeof(Company), criteria);
-            return companies;
+            return this._FindAll(typeof(Company), criteria);
         }
 
         public IList FindDistinctByCriteria(Criteria criteria)

@@ -150,8 +150,7 @@ namespace CymeTor.EverUpdate.Facade
 				}
 			}
 
-			DataView dv = new DataView(dt);
-			return dv;
+			return new DataView(dt);
 		}
 
 		/// <summary>
@@ -204,14 +203,12 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			Criteria criteria = new Criteria();
 			criteria.AddEqualTo("name", name);
-			IList ret = this._FindByCriteria(typeof(Manifest), criteria);
-			return ret;
+			return this._FindByCriteria(typeof(Manifest), criteria);
 		}
 
 		public CymeTor.EverUpdate.DAO.IManifest FindByPK(int primaryKey)
 		{
-			CymeTor.EverUpdate.DAO.IManifest ret = (CymeTor.EverUpdate.DAO.IManifest)_FindByPK(typeof(Manifest), primaryKey);
-			return ret;	
+			return (CymeTor.EverUpdate.DAO.IManifest)_FindByPK(typeof(Manifest), primaryKey);
 		}
 
 		public IList GetByApp(int appId)
@@ -219,14 +216,12 @@ namespace CymeTor.EverUpdate.Facade
 			Criteria criteria = new Criteria();
 			criteria.AddEqualTo("AppId", appId);
 
-			IList ret = this._FindByCriteria(typeof(Manifest), criteria);
-			return ret;
+			return this._FindByCriteria(typeof(Manifest), criteria);
 		}
 
 		public IList FindByCriteria(Criteria criteria)
 		{
-			IList ret = this._FindByCriteria(typeof(Manifest), criteria);
-			return ret;
+			return this._FindByCriteria(typeof(Manifest), criteria);
 		}
 		public IList FindAll()
 		{
@@ -234,14 +229,12 @@ namespace CymeTor.EverUpdate.Facade
 			Criteria criteria = new Criteria();
 			criteria.AddNotNull("id");
 
-			IList ret = this._FindAll(typeof(Manifest), criteria);
-			return ret;
+			return this._FindAll(typeof(Manifest), criteria);
 		}
 
 		public IList FindDistinctByCriteria(Criteria criteria)
 		{
-			IList ret = this._FindDistinctByCriteria(typeof(Manifest), criteria, true);
-			return ret;
+			return this._FindDistinctByCriteria(typeof(Manifest), criteria, true);
 		}
 
 		
@@ -253,16 +246,14 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			criteria.AddNotNull("id");
 
-			int count = this._GetCount(typeof(Manifest), criteria);
-			return count;
+			return this._GetCount(typeof(Manifest), criteria);
 		}
 
 		public int GetCountForCompany(int companyId)
 		{
 			Criteria crit = new Criteria();
 			crit.AddEqualTo("companyid", companyId);
-			int count = this._GetCount(typeof(Manifest), crit);
-			return count;
+			return this._GetCount(typeof(Manifest), crit);
 			
 		}
 
@@ -270,8 +261,7 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			Criteria crit = new Criteria();
 			crit.AddEqualTo("createdby", userId);
-			int count = this._GetCount(typeof(Manifest), crit);
-			return count;
+			return this._GetCount(typeof(Manifest), crit);
 			
 		}
 
@@ -363,8 +353,7 @@ namespace CymeTor.EverUpdate.Facade
 				dt.Rows.Add(row);
 			}
 
-			DataView dv = new DataView(dt);
-			return dv;
+			return new DataView(dt);
 		}
 		
 	}

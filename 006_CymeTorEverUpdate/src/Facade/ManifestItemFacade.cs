@@ -52,14 +52,12 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			Criteria criteria = new Criteria();
 			criteria.AddEqualTo("name", name);
-			IList ret = this._FindByCriteria(typeof(ManifestItem), criteria);
-			return ret;
+			return this._FindByCriteria(typeof(ManifestItem), criteria);
 		}
 
 		public CymeTor.EverUpdate.DAO.IManifestItem FindByPK(int primaryKey)
 		{
-			CymeTor.EverUpdate.DAO.IManifestItem ret = (CymeTor.EverUpdate.DAO.IManifestItem)_FindByPK(typeof(ManifestItem), primaryKey);
-			return ret;	
+			return (CymeTor.EverUpdate.DAO.IManifestItem)_FindByPK(typeof(ManifestItem), primaryKey);
 		}
 
 		/// <summary>
@@ -95,22 +93,19 @@ namespace CymeTor.EverUpdate.Facade
 
 		public IList FindByCriteria(Criteria criteria)
 		{
-			IList ret = this._FindByCriteria(typeof(ManifestItem), criteria);
-			return ret;
+			return this._FindByCriteria(typeof(ManifestItem), criteria);
 		}
 		public IList FindAll()
 		{
 			Criteria criteria = new Criteria();
 			criteria.AddNotNull("id");
 
-			IList ret = this._FindAll(typeof(ManifestItem), criteria);
-			return ret;
+			return this._FindAll(typeof(ManifestItem), criteria);
 		}
 
 		public IList FindDistinctByCriteria(Criteria criteria)
 		{
-			IList ret = this._FindDistinctByCriteria(typeof(ManifestItem), criteria, true);
-			return ret;
+			return this._FindDistinctByCriteria(typeof(ManifestItem), criteria, true);
 		}
 
 		/// <summary>
@@ -185,16 +180,14 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			criteria.AddNotNull("id");
 
-			int count = this._GetCount(typeof(ManifestItem), criteria);
-			return count;
+			return this._GetCount(typeof(ManifestItem), criteria);
 		}
 
 		public int GetCountForCompany(int companyId)
 		{
 			Criteria crit = new Criteria();
 			crit.AddEqualTo("companyid", companyId);
-			int count = this._GetCount(typeof(ManifestItem), crit);
-			return count;
+			return this._GetCount(typeof(ManifestItem), crit);
 			
 		}
 
@@ -202,8 +195,7 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			Criteria crit = new Criteria();
 			crit.AddEqualTo("createdby", userId);
-			int count = this._GetCount(typeof(ManifestItem), crit);
-			return count;
+			return this._GetCount(typeof(ManifestItem), crit);
 			
 		}
 

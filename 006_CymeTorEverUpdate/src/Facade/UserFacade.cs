@@ -47,34 +47,29 @@ namespace CymeTor.EverUpdate.Facade
 			// _FindObject returns a single user, so the userId is expected to match at most one
 			// record.
 			criteria.AddEqualTo("userId", userId);
-			CymeTor.EverUpdate.DAO.IUser user = (CymeTor.EverUpdate.DAO.IUser)this._FindObject(typeof(User), criteria);
-			return user;
+			return (CymeTor.EverUpdate.DAO.IUser)this._FindObject(typeof(User), criteria);
 		}
 
 		public CymeTor.EverUpdate.DAO.IUser FindByPK(int primaryKey)
 		{
-			CymeTor.EverUpdate.DAO.IUser ret = (CymeTor.EverUpdate.DAO.IUser)_FindByPK(typeof(User), primaryKey);
-			return ret;	
+			return (CymeTor.EverUpdate.DAO.IUser)_FindByPK(typeof(User), primaryKey);
 		}
 
 		public IList FindByCriteria(Criteria criteria)
 		{
-			IList ret = this._FindByCriteria(typeof(User), criteria);
-			return ret;
+			return this._FindByCriteria(typeof(User), criteria);
 		}
 		public IList FindAll()
 		{
 			Criteria criteria = new Criteria();
 			criteria.AddNotNull("id");
 
-			IList ret = this._FindAll(typeof(User), criteria);
-			return ret;
+			return this._FindAll(typeof(User), criteria);
 		}
 
 		public IList FindDistinctByCriteria(Criteria criteria)
 		{
-			IList ret = this._FindDistinctByCriteria(typeof(User), criteria, true);
-			return ret;
+			return this._FindDistinctByCriteria(typeof(User), criteria, true);
 		}
 		
 		/// <summary>
@@ -84,8 +79,7 @@ namespace CymeTor.EverUpdate.Facade
 		{
 			criteria.AddNotNull("id");
 
-			int count = this._GetCount(typeof(User), criteria);
-			return count;
+			return this._GetCount(typeof(User), criteria);
 		}
 		#endregion FINDERS
 		
@@ -159,8 +153,7 @@ namespace CymeTor.EverUpdate.Facade
 				dt.Rows.Add(row);
 			}
 
-			DataView dv = new DataView(dt);
-			return dv;
+			return new DataView(dt);
 		}
 		
 	}
