@@ -394,7 +394,7 @@ namespace CymeTor.EverUpdate.Client.Internal {
 			// Reads until the reported length is used up; a stream that returns 0 before then
 			// would loop forever, and a stream without Length throws.
 			while(streamLength > 0) {
-				int n = stream.Read(data, 0, 10000);
+				int n = stream.Read(data, 0, data.Length);
 				binReturn.Write(data, 0, n);
 				data	   = new byte[10000];
 				streamLength -= n;						

@@ -22,9 +22,9 @@ namespace CymeTor.EverUpdate.Client.Internal
 			ResultCodes.Code rtnCode;
 			WebService.Manifest[] manifestList = null;
 
-			if (EverUpdate.Client.Internal.UpdateHandlerImpl.log.IsDebugEnabled)
+			if (log.IsDebugEnabled)
 			{
-				EverUpdate.Client.Internal.UpdateHandlerImpl.log.Debug("Begin HandleProcessing");
+				log.Debug("Begin HandleProcessing");
 			}
 
 			if(manProcessor != null)
@@ -33,9 +33,9 @@ namespace CymeTor.EverUpdate.Client.Internal
 				{ 
 					manifestList = manProcessor.FetchManifestList(out rtnCode);
 					
-					if (EverUpdate.Client.Internal.UpdateHandlerImpl.log.IsDebugEnabled)
+					if (log.IsDebugEnabled)
 					{
-						EverUpdate.Client.Internal.UpdateHandlerImpl.log.Debug("FetchManifestList(out rtnCode) method returned " + Convert.ToInt32(rtnCode));
+						log.Debug("FetchManifestList(out rtnCode) method returned " + Convert.ToInt32(rtnCode));
 					}
 				}
 				catch(Exception e)
@@ -60,9 +60,9 @@ namespace CymeTor.EverUpdate.Client.Internal
 					case ResultCodes.Code.DialogAbort: 
 					case ResultCodes.Code.Failed:
 					{
-						if (EverUpdate.Client.Internal.UpdateHandlerImpl.log.IsDebugEnabled)
+						if (log.IsDebugEnabled)
 						{
-							EverUpdate.Client.Internal.UpdateHandlerImpl.log.Debug("Update aborted");
+							log.Debug("Update aborted");
 						}
 						return;
 					}
@@ -83,9 +83,9 @@ namespace CymeTor.EverUpdate.Client.Internal
 						// callers never see it.
 						rtnCode = updProcessor.DoUpdate(manifestList);
 
-						if (EverUpdate.Client.Internal.UpdateHandlerImpl.log.IsDebugEnabled)
+						if (log.IsDebugEnabled)
 						{
-							EverUpdate.Client.Internal.UpdateHandlerImpl.log.Debug(".DoUpdate(manifestList) method returned " + Convert.ToInt32(rtnCode));
+							log.Debug(".DoUpdate(manifestList) method returned " + Convert.ToInt32(rtnCode));
 						}
 					}
 					catch(Exception e)
@@ -95,9 +95,9 @@ namespace CymeTor.EverUpdate.Client.Internal
 				}
 				else
 				{
-					if (EverUpdate.Client.Internal.UpdateHandlerImpl.log.IsDebugEnabled)
+					if (log.IsDebugEnabled)
 					{
-						EverUpdate.Client.Internal.UpdateHandlerImpl.log.Debug("No updates available");
+						log.Debug("No updates available");
 					}
 					return;
 				}
