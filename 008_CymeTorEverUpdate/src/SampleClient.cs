@@ -23,14 +23,14 @@ namespace CymeTor.EverUpdate
         /// The logger is named after this class, so log4net settings can target it by type name.
         /// </summary>
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button btnCheckForUpdate;
 		private System.Windows.Forms.TextBox txtCompany;
 		private System.Windows.Forms.TextBox txtAppName;
         private System.Windows.Forms.TextBox txtVersion;
-        private System.Windows.Forms.TextBox txtResult1;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Button button2;
-        private System.Windows.Forms.RichTextBox txtResult2;
+        private System.Windows.Forms.TextBox txtIsUpdateAvailable;
+        private System.Windows.Forms.Label lblResult;
+        private System.Windows.Forms.Button btnGetUpdateList;
+        private System.Windows.Forms.RichTextBox txtUpdateList;
         CymeTor.EverUpdate.Client.Config config;
         private System.Windows.Forms.Button btnDoUpdate;
 
@@ -101,12 +101,12 @@ namespace CymeTor.EverUpdate
             System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(SampleClient));
 			this.txtCompany = new System.Windows.Forms.TextBox();
             this.txtAppName = new System.Windows.Forms.TextBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnCheckForUpdate = new System.Windows.Forms.Button();
             this.txtVersion = new System.Windows.Forms.TextBox();
-            this.txtResult1 = new System.Windows.Forms.TextBox();
-            this.label1 = new System.Windows.Forms.Label();
-            this.button2 = new System.Windows.Forms.Button();
-            this.txtResult2 = new System.Windows.Forms.RichTextBox();
+            this.txtIsUpdateAvailable = new System.Windows.Forms.TextBox();
+            this.lblResult = new System.Windows.Forms.Label();
+            this.btnGetUpdateList = new System.Windows.Forms.Button();
+            this.txtUpdateList = new System.Windows.Forms.RichTextBox();
             this.btnDoUpdate = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
@@ -124,14 +124,14 @@ namespace CymeTor.EverUpdate
             this.txtAppName.TabIndex = 1;
             this.txtAppName.Text = "Test App";
             // 
-            // button1
+            // btnCheckForUpdate
             // 
-            this.button1.Location = new System.Drawing.Point(144, 16);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(104, 23);
-            this.button1.TabIndex = 2;
-            this.button1.Text = "Check For Update";
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnCheckForUpdate.Location = new System.Drawing.Point(144, 16);
+            this.btnCheckForUpdate.Name = "btnCheckForUpdate";
+            this.btnCheckForUpdate.Size = new System.Drawing.Size(104, 23);
+            this.btnCheckForUpdate.TabIndex = 2;
+            this.btnCheckForUpdate.Text = "Check For Update";
+            this.btnCheckForUpdate.Click += new System.EventHandler(this.btnCheckForUpdate_Click);
             // 
             // txtVersion
             // 
@@ -140,38 +140,38 @@ namespace CymeTor.EverUpdate
             this.txtVersion.TabIndex = 3;
             this.txtVersion.Text = "1.0";
             // 
-            // txtResult1
+            // txtIsUpdateAvailable
             // 
-            this.txtResult1.Location = new System.Drawing.Point(176, 64);
-            this.txtResult1.Name = "txtResult1";
-            this.txtResult1.Size = new System.Drawing.Size(56, 20);
-            this.txtResult1.TabIndex = 4;
-            this.txtResult1.Text = "";
+            this.txtIsUpdateAvailable.Location = new System.Drawing.Point(176, 64);
+            this.txtIsUpdateAvailable.Name = "txtIsUpdateAvailable";
+            this.txtIsUpdateAvailable.Size = new System.Drawing.Size(56, 20);
+            this.txtIsUpdateAvailable.TabIndex = 4;
+            this.txtIsUpdateAvailable.Text = "";
             // 
-            // label1
+            // lblResult
             // 
-            this.label1.Location = new System.Drawing.Point(136, 64);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(40, 23);
-            this.label1.TabIndex = 5;
-            this.label1.Text = "Result";
+            this.lblResult.Location = new System.Drawing.Point(136, 64);
+            this.lblResult.Name = "lblResult";
+            this.lblResult.Size = new System.Drawing.Size(40, 23);
+            this.lblResult.TabIndex = 5;
+            this.lblResult.Text = "Result";
             // 
-            // button2
+            // btnGetUpdateList
             // 
-            this.button2.Location = new System.Drawing.Point(16, 128);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(96, 23);
-            this.button2.TabIndex = 6;
-            this.button2.Text = "Get Update List";
-            this.button2.Click += new System.EventHandler(this.button2_Click);
+            this.btnGetUpdateList.Location = new System.Drawing.Point(16, 128);
+            this.btnGetUpdateList.Name = "btnGetUpdateList";
+            this.btnGetUpdateList.Size = new System.Drawing.Size(96, 23);
+            this.btnGetUpdateList.TabIndex = 6;
+            this.btnGetUpdateList.Text = "Get Update List";
+            this.btnGetUpdateList.Click += new System.EventHandler(this.btnGetUpdateList_Click);
             // 
-            // txtResult2
+            // txtUpdateList
             // 
-            this.txtResult2.Location = new System.Drawing.Point(16, 160);
-            this.txtResult2.Name = "txtResult2";
-            this.txtResult2.Size = new System.Drawing.Size(288, 120);
-            this.txtResult2.TabIndex = 11;
-            this.txtResult2.Text = "";
+            this.txtUpdateList.Location = new System.Drawing.Point(16, 160);
+            this.txtUpdateList.Name = "txtUpdateList";
+            this.txtUpdateList.Size = new System.Drawing.Size(288, 120);
+            this.txtUpdateList.TabIndex = 11;
+            this.txtUpdateList.Text = "";
             // 
             // btnDoUpdate
             // 
@@ -187,18 +187,18 @@ namespace CymeTor.EverUpdate
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.ClientSize = new System.Drawing.Size(312, 373);
             this.Controls.Add(this.btnDoUpdate);
-            this.Controls.Add(this.txtResult2);
-            this.Controls.Add(this.txtResult1);
+            this.Controls.Add(this.txtUpdateList);
+            this.Controls.Add(this.txtIsUpdateAvailable);
             this.Controls.Add(this.txtVersion);
             this.Controls.Add(this.txtAppName);
             this.Controls.Add(this.txtCompany);
-            this.Controls.Add(this.button2);
-            this.Controls.Add(this.label1);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnGetUpdateList);
+            this.Controls.Add(this.lblResult);
+            this.Controls.Add(this.btnCheckForUpdate);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "SampleClient";
             this.Text = "EverUpdate Sample Client";
-            this.Load += new System.EventHandler(this.TestClient_Load);
+            this.Load += new System.EventHandler(this.SampleClient_Load);
             this.ResumeLayout(false);
 
         }
@@ -215,33 +215,33 @@ namespace CymeTor.EverUpdate
 			Application.Run(new SampleClient());
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnCheckForUpdate_Click(object sender, System.EventArgs e)
 		{
             // Disabled for the synchronous call and re-enabled after the catch, so the button
             // comes back even when the check fails.
-            button1.Enabled = false;
+            btnCheckForUpdate.Enabled = false;
             try
             {
                 Intern.IUpdateProxy um = new Intern.UpdateProxy(config);
                 bool isUpdateAvailable = um.IsUpdateAvailable(true,this.txtCompany.Text,this.txtAppName.Text,this.txtVersion.Text);
-                this.txtResult1.Text = isUpdateAvailable.ToString();
+                this.txtIsUpdateAvailable.Text = isUpdateAvailable.ToString();
                 Console.WriteLine("IsUpdateAvailable:"+isUpdateAvailable);
             }
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("An error occured during download: " + ex.Message, "Error", MessageBoxButtons.OK);
             }
-            button1.Enabled = true;
+            btnCheckForUpdate.Enabled = true;
 		}
 
-        private void TestClient_Load(object sender, System.EventArgs e)
+        private void SampleClient_Load(object sender, System.EventArgs e)
         {
 
         }
 
-        private void button2_Click(object sender, System.EventArgs e)
+        private void btnGetUpdateList_Click(object sender, System.EventArgs e)
         {
-            button2.Enabled = false;
+            btnGetUpdateList.Enabled = false;
             try
             {
                 Intern.IUpdateProxy um = new Intern.UpdateProxy(config);
@@ -255,18 +255,18 @@ namespace CymeTor.EverUpdate
                     al.Sort();
      
                     // Cleared first so a repeat click does not append to the previous listing.
-                    this.txtResult2.Text = "";
+                    this.txtUpdateList.Text = "";
                     for (int i = 0; i < al.Count; i++)
                     {
                         String description = ((WS.Manifest)al[i]).Description;
                         // For example, a manifest "P1" with description "Fix" and one item "a.dll"
                         // adds "P1 : Fix\n  a.dll\n".
-                        this.txtResult2.Text = this.txtResult2.Text + ((WS.Manifest)al[i]).Name + " : " + description + "\n";
+                        this.txtUpdateList.Text = this.txtUpdateList.Text + ((WS.Manifest)al[i]).Name + " : " + description + "\n";
                         if (log.IsDebugEnabled) { log.Debug("Update:" + description); }
 
                         foreach(WS.ManifestItem mis in ((WS.Manifest)al[i]).ManifestItems)
                         {
-                            this.txtResult2.Text = this.txtResult2.Text + "  " + mis.Name + "\n";
+                            this.txtUpdateList.Text = this.txtUpdateList.Text + "  " + mis.Name + "\n";
                         }
                     }
 
@@ -275,7 +275,7 @@ namespace CymeTor.EverUpdate
                 }
                 else
                 {
-                    this.txtResult2.Text = "NO UPDATES AVAILABLE";
+                    this.txtUpdateList.Text = "NO UPDATES AVAILABLE";
                 }
 
 
@@ -284,7 +284,7 @@ namespace CymeTor.EverUpdate
             {
                 System.Windows.Forms.MessageBox.Show("An error occured during download: " + ex.Message, "Error", MessageBoxButtons.OK);
             }
-            button2.Enabled = true;
+            btnGetUpdateList.Enabled = true;
         }
 
         private void btnDoUpdate_Click(object sender, System.EventArgs e)
