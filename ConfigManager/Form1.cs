@@ -43,7 +43,7 @@ namespace ConfigManager
 		private static string fileHistoryRegKey = "SOFTWARE\\CymeTor\\EverUpdate";
 		/// <summary>
 		/// Index of the last fixed File menu item (the separator); history items sit at menu
-		/// indices after it, so menu index i maps to history slot i - lastFileMenuIndex - 1.
+		/// indices after it, and history slot s is counted as index s + lastFileMenuIndex + 1.
 		/// </summary>
 		private static int lastFileMenuIndex = 5;
 
@@ -707,7 +707,9 @@ namespace ConfigManager
 				if (fileMenuItem.Text == fileName) 
 				{
 					isInFileHistory = true;
-					fileMenuIndex = fileMenuItem.Index;
+					// An empty slot has no menu item, so the slot is found by name, not by the
+					// item's place in the menu.
+					fileMenuIndex = System.Array.IndexOf(fileHistory, fileName) + lastFileMenuIndex + 1;
 					break;
 				} 
 			}
