@@ -126,6 +126,7 @@ namespace CymeTor.Common.Util
                 logFileName = Path.Combine(Environment.GetEnvironmentVariable("TMP").ToString(), DFT_LOG_FILE_NAME);
             }
 
+            StreamWriter sw = null;
             try
             {
                 if (String.IsNullOrEmpty(logFileName))
@@ -134,7 +135,7 @@ namespace CymeTor.Common.Util
                 }
 
                 FileStream fs = new FileStream(logFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
-                StreamWriter sw = new StreamWriter(fs);
+                sw = new StreamWriter(fs);
                 sw.BaseStream.Seek(0, System.IO.SeekOrigin.End);
 
                 sw.Write("{0} {1} ", DateTime.Now.ToShortTimeString(), DateTime.Now.ToShortDateString());
@@ -154,12 +155,14 @@ namespace CymeTor.Common.Util
                     sw.WriteLine(t.Message);
                     System.Console.Error.Write(t.StackTrace);					
                 }
-
-                sw.Close();
             }
             catch (System.Exception e)
             {
                 throw new UtilException("Failure occured in GaltarexLoggerImpl.log", e);
+            }
+            finally
+            {
+                if (sw != null) sw.Close();
             }
         }
 
