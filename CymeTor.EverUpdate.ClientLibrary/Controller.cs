@@ -191,16 +191,17 @@ namespace CymeTor.EverUpdate.Client
 
 		public void ExecuteUpdate()
 		{
-            // Handlers are added on every call.
+            // Each handler is added once, however often the update runs.
+            manifestProcessor.ManifestEvntHndlr -= new ManifestEventHandler(manifestProcessor_ManifestEvntHndlr);
             manifestProcessor.ManifestEvntHndlr += new ManifestEventHandler(manifestProcessor_ManifestEvntHndlr);
+            updateProcessor.UpdateEvntHndlr -= new UpdateEventHandler(updateProcessor_UpdateEvntHndlr);
             updateProcessor.UpdateEvntHndlr += new UpdateEventHandler(updateProcessor_UpdateEvntHndlr);
             
             IUpdateHandler uhndlr = new UpdateHandlerImpl();
 
             uhndlr.HandleProcessing(manifestProcessor, updateProcessor);
 
-            // Both processors are disposed after one run, so the properties above then return
-            // disposed objects.
+            // Disposing a processor closes its progress form; a later run shows a new one.
             manifestProcessor.Dispose();
             updateProcessor.Dispose();
 		}

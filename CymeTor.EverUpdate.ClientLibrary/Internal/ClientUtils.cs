@@ -19,6 +19,9 @@ namespace CymeTor.EverUpdate.Client.Internal {
 	public class ClientUtils
 	{
 		static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+		// One generator for every call: a new Random per call is seeded from the clock, so calls in
+		// quick succession would give the same names.
+		static readonly Random rand = new Random();
 
 		[DllImport("kernel32.dll", ExactSpelling=true)]
 		internal static extern IntPtr GetCurrentProcess();
@@ -130,7 +133,7 @@ namespace CymeTor.EverUpdate.Client.Internal {
 							myConfig.Add(key, false);
 						} else if (value.IndexOf(".") >= 0) {
 							try {
-								decimal dValue = decimal.Parse(value);
+								decimal dValue = decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 								myConfig.Add(key, dValue);
 							} catch (Exception) {
 								myConfig.Add(key, value);
@@ -239,15 +242,11 @@ namespace CymeTor.EverUpdate.Client.Internal {
 			
 			string myTempDir = "tmp";
 			string rootDir = Path.GetTempPath();
-			// A new Random per call is seeded from the clock, so calls in quick succession can
-			// give the same name; an existing folder is then reused rather than reported.
-			Random rand = new Random();
 			byte[] randomBytes = new byte[3];
 			rand.NextBytes(randomBytes);
 			foreach (byte randByte in randomBytes) {
-				// "x" without padding gives one or two digits per byte, so the name is between 3
-				// and 6 hex characters long after "tmp".
-				myTempDir += randByte.ToString("x").ToUpper();
+				// "x2" pads each byte to two digits, so the name is 6 hex characters after "tmp".
+				myTempDir += randByte.ToString("x2").ToUpper();
 			}
 			
 			rootDir = Path.Combine(rootDir, myTempDir);
@@ -291,7 +290,6 @@ namespace CymeTor.EverUpdate.Client.Internal {
 		{
 			if (log.IsDebugEnabled) { log.Debug("Start"); }
 			
-			Random rand = new Random();
 			byte[] randomBytes = new byte[numBytes];
 			rand.NextBytes(randomBytes);
 			string returnStr = "";
@@ -389,18 +387,21 @@ namespace CymeTor.EverUpdate.Client.Internal {
 			
 			FileStream fileReturn = new FileStream(path, FileMode.Create);
 			BinaryWriter binReturn = new BinaryWriter(fileReturn);
-			byte[] data = new byte[10000];
-			long streamLength = stream.Length;
-			// Reads until the reported length is used up; a stream that returns 0 before then
-			// would loop forever, and a stream without Length throws.
-			while(streamLength > 0) {
-				int n = stream.Read(data, 0, data.Length);
-				binReturn.Write(data, 0, n);
-				data	   = new byte[10000];
-				streamLength -= n;						
+			try {
+				byte[] data = new byte[10000];
+				long streamLength = stream.Length;
+				// Reads until the reported length is used up; a stream that returns 0 before then
+				// would loop forever, and a stream without Length throws.
+				while(streamLength > 0) {
+					int n = stream.Read(data, 0, data.Length);
+					binReturn.Write(data, 0, n);
+					data	   = new byte[10000];
+					streamLength -= n;						
+				}
+			} finally {
+				binReturn.Close();
+				fileReturn.Close();
 			}
-			binReturn.Close();
-			fileReturn.Close();
 		}
 
 		public static Manifest[] DeSerializeManifests(string path) 

@@ -16,7 +16,11 @@ namespace CymeTor.EverUpdate.Client.UI
 
 		public virtual void ShowApplyProgressForm( IUpdateProcessor processor, Manifest[] ManifestList )
 		{
-			processor.UpdateEvntHndlr += new UpdateEventHandler(this.HandleProcessorUpdateEvent);
+			// Added once however often the form is shown, and removed when the form closes.
+			UpdateEventHandler handler = new UpdateEventHandler(this.HandleProcessorUpdateEvent);
+			processor.UpdateEvntHndlr -= handler;
+			processor.UpdateEvntHndlr += handler;
+			this.Closed += delegate { processor.UpdateEvntHndlr -= handler; };
 
 			manifestList = ManifestList;
 

@@ -16,9 +16,11 @@ namespace CymeTor.EverUpdate.Client.UI
 
 		public virtual void ShowDownloadProgressForm( IManifestProcessor processor, Manifest[] ManifestList )
 		{
-			// The handler is added on every call and never removed, so showing the form twice for
-			// one processor delivers each event twice.
-			processor.ManifestEvntHndlr += new ManifestEventHandler(this.HandleProcessorDownloadEvent);
+			// Added once however often the form is shown, and removed when the form closes.
+			ManifestEventHandler handler = new ManifestEventHandler(this.HandleProcessorDownloadEvent);
+			processor.ManifestEvntHndlr -= handler;
+			processor.ManifestEvntHndlr += handler;
+			this.Closed += delegate { processor.ManifestEvntHndlr -= handler; };
 
 			manifestList = ManifestList;
 

@@ -115,10 +115,10 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 
             if (fileFullPath.StartsWith(@"..\"))
             {
-                // LastIndexOf with startIndex 4 only searches the first five characters. For
-                // "..\a\b.dll" the '\' at index 2 is found, so lastIx > 3 fails and everything
-                // after "..\" is kept.
-                int lastIx = fileFullPath.LastIndexOf('\\',4);
+                // LastIndexOf with startIndex 3 searches the prefix and one character more, so
+                // the prefix's own '\' at index 2 is found, lastIx > 3 fails and everything after
+                // "..\" is kept, also a one-character folder as in "..\a\b.dll".
+                int lastIx = fileFullPath.LastIndexOf('\\',3);
                 int len=-1;
                 // With lastIx at or below 3, len = Length - 3, which keeps everything after the
                 // prefix.

@@ -61,7 +61,8 @@ namespace CymeTor.EverUpdate.Client.Internal.Installers
 
                 if (fileFullPath.StartsWith(@"..\"))
                 {
-                    int lastIx = fileFullPath.LastIndexOf('\\',4);
+                    // Searches the prefix and one character more, so everything after "..\" is kept.
+                    int lastIx = fileFullPath.LastIndexOf('\\',3);
                     int len=-1;
                     if(lastIx > 3)
                         len = lastIx-3;
