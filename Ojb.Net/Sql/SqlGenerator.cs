@@ -178,14 +178,11 @@ namespace Ojb.Net.Core.Accesslayer.Sql
             if (query is ReportQueryByCriteria)
                 reportQueryColumnNames = ((ReportQueryByCriteria)query).GetColumns();
 
-            SqlStatement sqlSelectStatement = new SqlSelectStatement(persistableObjectType, reportQueryColumnNames, query);
-
-            return sqlSelectStatement.GetStatement();
+            return new SqlSelectStatement(persistableObjectType, reportQueryColumnNames, query).GetStatement();
         }
         public virtual string GetPreparedDeleteStatement(IQuery query, Type persistableObjectType)
         {
-            SqlStatement sqlDeleteByQuery = new SqlDeleteByQuery(persistableObjectType, query);
-            return sqlDeleteByQuery.GetStatement();
+            return new SqlDeleteByQuery(persistableObjectType, query).GetStatement();
         }
     }
 }

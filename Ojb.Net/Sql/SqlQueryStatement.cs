@@ -183,8 +183,7 @@ namespace Ojb.Net.Core.Accesslayer.Sql
 
 		public override string GetStatement()
 		{
-			string select = GetSelect();
-			return select + " LIMIT " + GetNewParameter() + " OFFSET " + GetNewParameter();
+			return GetSelect() + " LIMIT " + GetNewParameter() + " OFFSET " + GetNewParameter();
 		}
 	}
 
