@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Ojb.Net.Mapping.Metadata;
 
 namespace Ojb.Net.Mapping.Metadata
 {
