@@ -47,11 +47,11 @@ namespace CymeTor.Common.Util
             debug( pObject, null );
         }
 
-        public void debug(System.Object message, System.Exception obj)
+        public void debug(System.Object message, System.Exception t)
         {
             if (LoggingLevel.DEBUG >= Level)
             {
-                log("DEBUG: ", message, obj);
+                log("DEBUG: ", message, t);
             }
         }
 
@@ -60,11 +60,11 @@ namespace CymeTor.Common.Util
             info(pObject, null);
         }
 
-        public void info(System.Object message, System.Exception obj)
+        public void info(System.Object message, System.Exception t)
         {
             if (LoggingLevel.INFO >= Level)
             {
-                log("INFO: ", message, obj);
+                log("INFO: ", message, t);
             }
         }
 
@@ -73,11 +73,11 @@ namespace CymeTor.Common.Util
             warn(pObject, null);
         }
 
-        public void warn(System.Object message, System.Exception obj)
+        public void warn(System.Object message, System.Exception t)
         {
             if (LoggingLevel.WARN >= Level)
             {
-                log("WARN: ", message, obj);
+                log("WARN: ", message, t);
             }
         }
 
@@ -86,11 +86,11 @@ namespace CymeTor.Common.Util
             error(pObject, null);
         }
 
-        public void error(System.Object message, System.Exception obj)
+        public void error(System.Object message, System.Exception t)
         {
             if (LoggingLevel.ERROR >= Level)
             {
-                log("ERROR: ", message, obj);
+                log("ERROR: ", message, t);
             }
         }
 
@@ -99,11 +99,11 @@ namespace CymeTor.Common.Util
             fatal(pObject, null);
         }
 
-        public void fatal(System.Object message, System.Exception obj)
+        public void fatal(System.Object message, System.Exception t)
         {
             if (LoggingLevel.FATAL >= Level)
             {
-                log("FATAL: ", message, obj);
+                log("FATAL: ", message, t);
             }
         }
 
