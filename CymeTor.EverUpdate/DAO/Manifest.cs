@@ -78,9 +78,6 @@ namespace CymeTor.EverUpdate.DAO
 			this.description = description;
 			this.packagesize = packagesize;
 			this.rebootrequired = rebootrequired;
-			// This assigns the field to itself, so BackupFiles stays false for every manifest
-			// built here.
-			this.backupfiles = this.backupfiles;
 			this.manifestItems = new System.Collections.ArrayList();
 			// The stamp uses local time; CreatedBy comes from the caller and is not checked.
 			this.createdate = DateTime.Now;

@@ -63,8 +63,7 @@ namespace CymeTor.EverUpdate.Facade
         /// <returns>A collection of objects that match the criteria or an empty list.</returns>
         protected internal IList _FindAll(Type type)
         {
-            Criteria c = new Criteria();
-            return _FindAll(type, c);
+            return _FindAll(type, new Criteria());
         }
 
         /// <summary>Finds all objects of the specified type.</summary>
