@@ -19,7 +19,7 @@ public class EnumSamples
 
 
     // Prints the names and values of several enumerations.
-    public static void Mainxx()
+    public static void PrintEnumerations()
     {
         //Here we print out a complete list of DialogResults. Both the name,
         // and corresponding value in the enum is printed

@@ -395,7 +395,6 @@ namespace CymeTor.EverUpdate.Client.Internal {
 				while(streamLength > 0) {
 					int n = stream.Read(data, 0, data.Length);
 					binReturn.Write(data, 0, n);
-					data	   = new byte[10000];
 					streamLength -= n;						
 				}
 			} finally {
