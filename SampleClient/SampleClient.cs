@@ -222,8 +222,8 @@ namespace CymeTor.EverUpdate
             btnCheckForUpdate.Enabled = false;
             try
             {
-                Intern.IUpdateProxy um = new Intern.UpdateProxy(config);
-                bool isUpdateAvailable = um.IsUpdateAvailable(true,this.txtCompany.Text,this.txtAppName.Text,this.txtVersion.Text);
+                Intern.IUpdateProxy proxy = new Intern.UpdateProxy(config);
+                bool isUpdateAvailable = proxy.IsUpdateAvailable(true,this.txtCompany.Text,this.txtAppName.Text,this.txtVersion.Text);
                 this.txtIsUpdateAvailable.Text = isUpdateAvailable.ToString();
                 Console.WriteLine("IsUpdateAvailable:"+isUpdateAvailable);
             }
@@ -244,29 +244,29 @@ namespace CymeTor.EverUpdate
             btnGetUpdateList.Enabled = false;
             try
             {
-                Intern.IUpdateProxy um = new Intern.UpdateProxy(config);
-                ArrayList al = um.GetUpdateList(true,this.txtCompany.Text, this.txtAppName.Text, this.txtVersion.Text);
+                Intern.IUpdateProxy proxy = new Intern.UpdateProxy(config);
+                ArrayList updates = proxy.GetUpdateList(true,this.txtCompany.Text, this.txtAppName.Text, this.txtVersion.Text);
 
                 // A null list means no updates. An empty non-null list leaves the box blank
                 // instead.
-                if (al != null)
+                if (updates != null)
                 {
                     // sort the list.
-                    al.Sort();
+                    updates.Sort();
      
                     // Cleared first so a repeat click does not append to the previous listing.
                     this.txtUpdateList.Text = "";
-                    for (int i = 0; i < al.Count; i++)
+                    for (int i = 0; i < updates.Count; i++)
                     {
-                        String description = ((WS.Manifest)al[i]).Description;
+                        String description = ((WS.Manifest)updates[i]).Description;
                         // For example, a manifest "P1" with description "Fix" and one item "a.dll"
                         // adds "P1 : Fix\n  a.dll\n".
-                        this.txtUpdateList.Text = this.txtUpdateList.Text + ((WS.Manifest)al[i]).Name + " : " + description + "\n";
+                        this.txtUpdateList.Text = this.txtUpdateList.Text + ((WS.Manifest)updates[i]).Name + " : " + description + "\n";
                         if (log.IsDebugEnabled) { log.Debug("Update:" + description); }
 
-                        foreach(WS.ManifestItem mis in ((WS.Manifest)al[i]).ManifestItems)
+                        foreach(WS.ManifestItem item in ((WS.Manifest)updates[i]).ManifestItems)
                         {
-                            this.txtUpdateList.Text = this.txtUpdateList.Text + "  " + mis.Name + "\n";
+                            this.txtUpdateList.Text = this.txtUpdateList.Text + "  " + item.Name + "\n";
                         }
                     }
 
@@ -291,8 +291,8 @@ namespace CymeTor.EverUpdate
         {
             try
             {
-                CymeTor.EverUpdate.Client.Controller cc = new CymeTor.EverUpdate.Client.Controller(config);
-                cc.ExecuteUpdate();
+                CymeTor.EverUpdate.Client.Controller controller = new CymeTor.EverUpdate.Client.Controller(config);
+                controller.ExecuteUpdate();
                 
             }
             catch (Exception ex)
